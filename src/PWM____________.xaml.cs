@@ -10,7 +10,6 @@ using System.Windows.Threading;
 using System.IO.Ports;
 using Microsoft.Research.DynamicDataDisplay;
 using Microsoft.Research.DynamicDataDisplay.DataSources;
-using Microsoft.Research.DynamicDataDisplay.PointMarkers;
 using System.Runtime.InteropServices;
 using System.IO;
 using Microsoft.Win32;
@@ -583,7 +582,7 @@ namespace CalvoVel
         }
 
         //延时函数（注意：不是精确延时，会多出几个ms）
-        int delay_flag = 0;
+        volatile int delay_flag = 0;
         /// <summary>
         /// Spins the calling thread until the timer's Elapsed clears delay_flag. Called from a
         /// button handler, it freezes the UI for at least tim ms.
