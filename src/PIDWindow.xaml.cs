@@ -47,14 +47,16 @@ namespace CalvoVel
         Int32 Windows_Time_Int = 0;
 
         //delay_ms相关
-        int delay_flag = 0; //延时标志
+        volatile int delay_flag = 0; //延时标志
 
         int rx_cnt = 0;
+        string this_driver_version;
 
         public PIDWindow(SerialPort comx, string driver_version)
         {
             InitializeComponent();
             com1 = comx;
+            this_driver_version = driver_version;
 
             // Drivers reporting these three versions get no direction controls and no debug
             // buttons.
@@ -1913,10 +1915,68 @@ namespace CalvoVel
 
         private void Button_Velocity_PID_Debug_Click(object sender, RoutedEventArgs e)
         {
+            PWM_Velocity_Mode_Window pwm_velocity_mode_window = new PWM_Velocity_Mode_Window(com1, this_driver_version);
+            Hide();
+            pwm_velocity_mode_window.Show();
+
+            buf_tx[0] = 0x55;
+            buf_tx[1] = 0x55;
+            buf_tx[2] = 0xFF;
+            buf_tx[3] = 0xFF;
+            buf_tx[4] = 0xFF;
+            buf_tx[5] = 0xFF;
+            buf_tx[6] = 0xFF;
+            buf_tx[7] = 0xFF;
+            buf_tx[8] = 0xFF;
+            buf_tx[9] = 0xFF;
+            com1.Write(buf_tx, 0, 10);
+
+            // Then the mode's entry frame, as ChoiceWindow sends it.
+            delay_ms(100);
+            buf_tx[0] = 0x55;
+            buf_tx[1] = 0x58;
+            buf_tx[2] = 0xFF;
+            buf_tx[3] = 0xFF;
+            buf_tx[4] = 0xFF;
+            buf_tx[5] = 0xFF;
+            buf_tx[6] = 0xFF;
+            buf_tx[7] = 0xFF;
+            buf_tx[8] = 0xFF;
+            buf_tx[9] = 0xFF;
+            com1.Write(buf_tx, 0, 10);
         }
 
         private void Button_Position_PID_Debug_Click(object sender, RoutedEventArgs e)
         {
+            PWM_Position_Mode_Window pwm_position_mode_window = new PWM_Position_Mode_Window(com1, this_driver_version);
+            Hide();
+            pwm_position_mode_window.Show();
+
+            buf_tx[0] = 0x55;
+            buf_tx[1] = 0x55;
+            buf_tx[2] = 0xFF;
+            buf_tx[3] = 0xFF;
+            buf_tx[4] = 0xFF;
+            buf_tx[5] = 0xFF;
+            buf_tx[6] = 0xFF;
+            buf_tx[7] = 0xFF;
+            buf_tx[8] = 0xFF;
+            buf_tx[9] = 0xFF;
+            com1.Write(buf_tx, 0, 10);
+
+            // Then the mode's entry frame, as ChoiceWindow sends it.
+            delay_ms(100);
+            buf_tx[0] = 0x55;
+            buf_tx[1] = 0x53;
+            buf_tx[2] = 0xFF;
+            buf_tx[3] = 0xFF;
+            buf_tx[4] = 0xFF;
+            buf_tx[5] = 0xFF;
+            buf_tx[6] = 0xFF;
+            buf_tx[7] = 0xFF;
+            buf_tx[8] = 0xFF;
+            buf_tx[9] = 0xFF;
+            com1.Write(buf_tx, 0, 10);
         }
     }
 }
