@@ -40,7 +40,7 @@ namespace CalvoVel
   
         public delegate void delegate1();
 
-        int delay_flag = 0;
+        volatile int delay_flag = 0;
 
         public Current_Velocity_Position_Mode_Window(SerialPort comx, string driver_version)
         {

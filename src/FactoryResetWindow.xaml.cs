@@ -114,7 +114,7 @@ namespace CalvoVel
                     }
                     else
                     {
-                        MessageBox.Show("蜂鸣器指令内容不对！", "提示");
+                        MessageBox.Show("PWM频率指令内容不对！", "提示");
                     }
                 }
                 //判断上电抱死设置是否落下

@@ -209,7 +209,7 @@ namespace CalvoVel
             }
             catch
             {
-                MessageBox.Show("编码器参数数值输入不合法！", "警告");
+                MessageBox.Show("电流分辨率参数数值输入不合法！", "警告");
                 return;
             }
            

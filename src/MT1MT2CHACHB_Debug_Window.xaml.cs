@@ -15,7 +15,7 @@ namespace CalvoVel
     public partial class MT1MT2CHACHB_Debug_Window : Window
     {
         SerialPort com1;
-        int delay_flag = 0;
+        volatile int delay_flag = 0;
         int encoder_dir_change_flag = 0;
 
         public MT1MT2CHACHB_Debug_Window(SerialPort comx)

@@ -78,7 +78,7 @@ namespace CalvoVel
             this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new delegate1(process_comm_receive));
         }
 
-        private int delay_flag = 0;
+        private volatile int delay_flag = 0;
         public void process_comm_receive()
         {
             // BytesToRead is sampled when the queued call runs, not when the event fired; one call
