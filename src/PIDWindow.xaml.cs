@@ -1915,42 +1915,19 @@ namespace CalvoVel
 
         private void Button_Velocity_PID_Debug_Click(object sender, RoutedEventArgs e)
         {
-            PWM_Velocity_Mode_Window pwm_velocity_mode_window = new PWM_Velocity_Mode_Window(com1, this_driver_version);
-            Hide();
-            pwm_velocity_mode_window.Show();
-
-            buf_tx[0] = 0x55;
-            buf_tx[1] = 0x55;
-            buf_tx[2] = 0xFF;
-            buf_tx[3] = 0xFF;
-            buf_tx[4] = 0xFF;
-            buf_tx[5] = 0xFF;
-            buf_tx[6] = 0xFF;
-            buf_tx[7] = 0xFF;
-            buf_tx[8] = 0xFF;
-            buf_tx[9] = 0xFF;
-            com1.Write(buf_tx, 0, 10);
-
-            // Then the mode's entry frame, as ChoiceWindow sends it.
-            delay_ms(100);
-            buf_tx[0] = 0x55;
-            buf_tx[1] = 0x58;
-            buf_tx[2] = 0xFF;
-            buf_tx[3] = 0xFF;
-            buf_tx[4] = 0xFF;
-            buf_tx[5] = 0xFF;
-            buf_tx[6] = 0xFF;
-            buf_tx[7] = 0xFF;
-            buf_tx[8] = 0xFF;
-            buf_tx[9] = 0xFF;
-            com1.Write(buf_tx, 0, 10);
+            Open_Loop_Debug_Window(new PWM_Velocity_Mode_Window(com1, this_driver_version), 0x58);
         }
 
         private void Button_Position_PID_Debug_Click(object sender, RoutedEventArgs e)
         {
-            PWM_Position_Mode_Window pwm_position_mode_window = new PWM_Position_Mode_Window(com1, this_driver_version);
+            Open_Loop_Debug_Window(new PWM_Position_Mode_Window(com1, this_driver_version), 0x53);
+        }
+
+        // 打开环调试窗口：发送停止反馈帧，再发送该模式的进入帧（与ChoiceWindow相同）
+        private void Open_Loop_Debug_Window(Window loop_window, byte mode_code)
+        {
             Hide();
-            pwm_position_mode_window.Show();
+            loop_window.Show();
 
             buf_tx[0] = 0x55;
             buf_tx[1] = 0x55;
@@ -1964,18 +1941,8 @@ namespace CalvoVel
             buf_tx[9] = 0xFF;
             com1.Write(buf_tx, 0, 10);
 
-            // Then the mode's entry frame, as ChoiceWindow sends it.
             delay_ms(100);
-            buf_tx[0] = 0x55;
-            buf_tx[1] = 0x53;
-            buf_tx[2] = 0xFF;
-            buf_tx[3] = 0xFF;
-            buf_tx[4] = 0xFF;
-            buf_tx[5] = 0xFF;
-            buf_tx[6] = 0xFF;
-            buf_tx[7] = 0xFF;
-            buf_tx[8] = 0xFF;
-            buf_tx[9] = 0xFF;
+            buf_tx[1] = mode_code;
             com1.Write(buf_tx, 0, 10);
         }
     }
