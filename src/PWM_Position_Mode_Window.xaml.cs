@@ -73,40 +73,35 @@ namespace CalvoVel
             com1.Write(buf_tx, 0, 10);
         }
 
-        private void Button_Send_Click(object sender, RoutedEventArgs e)
+        /// <summary>
+        /// Sends the typed values; the position is sent as typed (1), negated (-1) or as 0 (0).
+        /// </summary>
+        private void Send_Typed_Values(int position_sign)
         {
             try
             {
-                Serial_Port_Send_PWM_Position_Value(Int32.Parse(TextBox_PWM.Text), Int32.Parse(TextBox_Position.Text));
+                int position_value = (position_sign == 0) ? 0 : position_sign * Int32.Parse(TextBox_Position.Text);
+                Serial_Port_Send_PWM_Position_Value(Int32.Parse(TextBox_PWM.Text), position_value);
             }
             catch
             {
                 MessageBox.Show("输入的数值不合法！请重新输入。", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
             }
+        }
+
+        private void Button_Send_Click(object sender, RoutedEventArgs e)
+        {
+            Send_Typed_Values(1);
         }
 
         private void Button_TSend_Click(object sender, RoutedEventArgs e)
         {
-            try
-            {
-                Serial_Port_Send_PWM_Position_Value(Int32.Parse(TextBox_PWM.Text), -Int32.Parse(TextBox_Position.Text));
-            }
-            catch
-            {
-                MessageBox.Show("输入的数值不合法！请重新输入。", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
-            }
+            Send_Typed_Values(-1);
         }
 
         private void Button_Zero_Click(object sender, RoutedEventArgs e)
         {
-            try
-            {
-                Serial_Port_Send_PWM_Position_Value(Int32.Parse(TextBox_PWM.Text), 0);
-            }
-            catch
-            {
-                MessageBox.Show("输入的数值不合法！请重新输入。", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
-            }
+            Send_Typed_Values(0);
         }
 
         private void TextBox_PWM_KeyDown(object sender, KeyEventArgs e)
