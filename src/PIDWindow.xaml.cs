@@ -1128,8 +1128,8 @@ namespace CalvoVel
         private void Button_Read_PID_Click(object sender, RoutedEventArgs e)
         {
 
-            // Each click adds one more handler and none are ever removed. After n clicks, each
-            // batch of received data queues n calls to process_comm_receive.
+            // Removed first, so that repeated clicks keep a single handler attached.
+            com1.DataReceived -= new SerialDataReceivedEventHandler(comm_DataReceived);
             com1.DataReceived += new SerialDataReceivedEventHandler(comm_DataReceived);
             buf_tx[0] = 0x55;
             buf_tx[2] = 0x00;
@@ -1383,8 +1383,8 @@ namespace CalvoVel
 
         private void Button_ReadTime_Click(object sender, RoutedEventArgs e)
         {
-            // This handler is added to the same event as in Button_Read_PID_Click, so clicking
-            // both buttons adds to the number of handlers.
+            // As in Button_Read_PID_Click, the handler is attached only once.
+            com1.DataReceived -= new SerialDataReceivedEventHandler(comm_DataReceived);
             com1.DataReceived += new SerialDataReceivedEventHandler(comm_DataReceived);
             buf_tx[0] = 0x55;
             buf_tx[1] = 0x72;
@@ -1894,7 +1894,8 @@ namespace CalvoVel
             MT1MT2CHACHB_Debug_Window MT1MT2CHACHB_Debug_Window1 = new MT1MT2CHACHB_Debug_Window(com1);
             
             // Hide keeps this window alive, and Unloaded does not run here, so the process keeps
-            // going.
+            // going. Its handler is removed first, so the debug window alone reads the replies.
+            com1.DataReceived -= new SerialDataReceivedEventHandler(comm_DataReceived);
             Hide();
             MT1MT2CHACHB_Debug_Window1.Show();
 
@@ -1926,6 +1927,7 @@ namespace CalvoVel
         // 打开环调试窗口：发送停止反馈帧，再发送该模式的进入帧（与ChoiceWindow相同）
         private void Open_Loop_Debug_Window(Window loop_window, byte mode_code)
         {
+            com1.DataReceived -= new SerialDataReceivedEventHandler(comm_DataReceived);
             Hide();
             loop_window.Show();
 
@@ -1941,7 +1943,7 @@ namespace CalvoVel
             buf_tx[9] = 0xFF;
             com1.Write(buf_tx, 0, 10);
 
-            delay_ms(100);
+            delay_ms(400);
             buf_tx[1] = mode_code;
             com1.Write(buf_tx, 0, 10);
         }
