@@ -88,9 +88,10 @@ namespace CalvoVel
                 }
                 else if (buf_rx[0] == 0x55 && buf_rx[1] == 0x77 && buf_rx[2] == 0x00 && buf_rx[3] == 0x00 && buf_rx[4] == 0x00 && buf_rx[5] == 0x00 && buf_rx[6] == 0x00 && buf_rx[7] == 0x00 && buf_rx[8] == 0x00 && buf_rx[9] == 0x00)//霍尔自学习成功结果
                 {
-                    // Writing stays disabled until a later read fills the box again.
                     Button_Write_Parameters.IsEnabled = false;//写参数失能
                     MessageBox.Show("霍尔自学习完成！", "提示");
+                    // As after a failure, closing raises Unloaded, which ends the process.
+                    this.Close();
                 }
                 else if (buf_rx[0] == 0x55 && buf_rx[1] == 0x78 && buf_rx[2] == 0x00 && buf_rx[3] == 0x00 && buf_rx[4] == 0x00 && buf_rx[5] == 0x00 && buf_rx[6] == 0x00 && buf_rx[7] == 0x00 && buf_rx[8] == 0x00 && buf_rx[9] == 0x00)//霍尔自学习失败结果
                 {
