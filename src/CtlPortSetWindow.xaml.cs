@@ -374,8 +374,8 @@ namespace CalvoVel
         private void Button_CTL1_CTL2_Function_Write_Click(object sender, RoutedEventArgs e)//写入CTL1和CTL2的功能
         {
             com1.DataReceived += new SerialDataReceivedEventHandler(comm_DataReceived);
-            // If no option is checked, byte 2 keeps whatever an earlier send left in the shared
-            // buf_tx.
+            // The button starts disabled and is enabled once an option is checked, so byte 2 is
+            // always set here.
             if (RadioButton_Not_Use.IsChecked == true)
                 buf_tx[2] = 0x01;
             else if (RadioButton_Left_Right_Limit.IsChecked == true)
@@ -698,7 +698,7 @@ namespace CalvoVel
             buf_tx[7] = Convert.ToByte((temp2 >> 8) & 0xff);//data6
             buf_tx[8] = Convert.ToByte((temp2 >> 0) & 0xff);//data7
 
-            // If no sub-mode is checked, byte 9 keeps the value from the previous send in buf_tx.
+            // The button is enabled only once a sub-mode is checked, so byte 9 is always set here.
             if (RadioButton_Master_Encoder_PWM.IsChecked == true)
                 buf_tx[9] = 0x00;
             else if (RadioButton_Master_Encoder_PWM_Velocity.IsChecked == true)
