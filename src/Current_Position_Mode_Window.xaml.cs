@@ -633,8 +633,8 @@ namespace CalvoVel
             System.Timers.Timer timer = new System.Timers.Timer();
             timer.Interval = tim;
             timer.Elapsed += new ElapsedEventHandler(Timer_Tick_For_delay_ms);
+            delay_flag = 1;
             timer.Start();
-			delay_flag = 1;
 			while(delay_flag == 1)
 			{
 

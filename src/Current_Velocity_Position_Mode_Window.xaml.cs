@@ -738,9 +738,9 @@ namespace CalvoVel
             Timer timer_1 = new Timer();
             timer_1.Interval = tim;
             timer_1.Elapsed += Timer_Tick_For_delay_ms;
+            delay_flag = 1;
             timer_1.Start();
 
-            delay_flag = 1;
             while (delay_flag == 1)
             { }
         }

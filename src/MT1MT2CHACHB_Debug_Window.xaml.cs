@@ -117,8 +117,8 @@ namespace CalvoVel
             System.Timers.Timer t = new System.Timers.Timer();
             t.Interval = tim;
             t.Elapsed += new System.Timers.ElapsedEventHandler(Timer_Tick);
-            t.Start();
             delay_flag = 1;
+            t.Start();
             while (delay_flag == 1) ;
         }
         private void Timer_Tick(object sender, EventArgs e)

@@ -243,10 +243,8 @@ namespace CalvoVel
             Timer timer_form = new Timer();
             timer_form.Interval = tim;  //param为参数 代表毫秒数
             timer_form.Elapsed += new ElapsedEventHandler(Timer_Tick_For_delay_ms); //这里记得<using System.Timers;>因为有两个Timer这里要特别声明使用的是Timers.Timer
-            timer_form.Start();
-            // The flag is set after Start. A very short interval could therefore fire before this
-            // line, and the loop would then never end.
             delay_flag = 1;
+            timer_form.Start();
             while (delay_flag == 1) ;
         }
 

@@ -530,10 +530,8 @@ namespace CalvoVel
             System.Timers.Timer timer = new System.Timers.Timer();
             timer.Interval = tim;
             timer.Elapsed += new ElapsedEventHandler(Timer_Tick_For_delay_ms);
-            timer.Start();
-            // The flag is set after Start, so a very short interval could clear it before it is
-            // set and the loop would never end.
             delay_flag = 1;
+            timer.Start();
             while (delay_flag == 1);
             return;
         }

@@ -222,8 +222,8 @@ namespace CalvoVel
             System.Timers.Timer timer = new System.Timers.Timer();
             timer.Interval = tim;
             timer.Elapsed += new ElapsedEventHandler(Timer_Tick_For_delay_ms);
-            timer.Start();
             delay_flag = 1;
+            timer.Start();
             while (delay_flag == 1) ;
         }
 

@@ -698,8 +698,8 @@ namespace CalvoVel
             Timer newTimer = new Timer();
             newTimer.Interval = tim;
             newTimer.Elapsed += Timer_Tick_For_delay_ms;
-            newTimer.Start();
             delay_flag = 1;
+            newTimer.Start();
             while (delay_flag == 1);
         }
         private void Timer_Tick_For_delay_ms(object sender, EventArgs e)
