@@ -63,18 +63,19 @@ namespace CalvoVel
             num = com1.BytesToRead;
             try
             {
-                com1.Read(buf_rx, rx_cnt, num);
+                rx_cnt += com1.Read(buf_rx, rx_cnt, Math.Min(num, 10 - rx_cnt));
             }
             catch
             {
                 MessageBox.Show("致命错误，软件崩溃T.T", "提示");
             }
-            rx_cnt = rx_cnt + num;
             // Every frame is 10 bytes. Once at least 10 have arrived, the count restarts from zero
             // and only buf_rx[0..9] is examined.
             if (rx_cnt >= 10)
             {
                 rx_cnt = 0;
+                // Bytes past this frame were left in the port; another pass reads them.
+                if (com1.BytesToRead > 0) Dispatcher.BeginInvoke(DispatcherPriority.Normal, new delegate1(process_comm_receive));
                 // A reply of 0x55 0x4C is the port-function frame. Byte 2 is the input mode (1–5),
                 // byte 3 is the control mode (1–3), and the remaining bytes must all be zero.
                 if (buf_rx[0] == 0x55 && buf_rx[1] == 0x4C && buf_rx[4] == 0x00 && buf_rx[5] == 0x00 && buf_rx[6] == 0x00 && buf_rx[7] == 0x00 && buf_rx[8] == 0x00 && buf_rx[9] == 0x00)

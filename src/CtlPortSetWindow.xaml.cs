@@ -63,24 +63,24 @@ namespace CalvoVel
         /// </summary>
         public void process_comm_receive()
         {
-            // The byte count is taken before the read, so exactly that many bytes are appended at
-            // offset rx_cnt.
+            // At most the bytes that complete the frame are appended at offset rx_cnt, and rx_cnt
+            // grows by the number actually read.
             int rx_byte_len = com1.BytesToRead;
             try
             {
-                com1.Read(buf_rx, rx_cnt, rx_byte_len);
+                rx_cnt += com1.Read(buf_rx, rx_cnt, Math.Min(rx_byte_len, 10 - rx_cnt));
             }
             catch
             {
                 System.Windows.MessageBox.Show("致命错误，软件崩溃T.T", "提示");
             }
             // rx_cnt counts buffered bytes. Decoding waits until it reaches 10 and then restarts
-            // at 0, so only buf_rx[0..9] are decoded and anything past them is written over by the
-            // next frame.
-            rx_cnt = rx_cnt + rx_byte_len;
+            // at 0, so only buf_rx[0..9] are decoded.
             if (rx_cnt >= 10)
             {
                 rx_cnt = 0;
+                // Bytes past this frame were left in the port; another pass reads them.
+                if (com1.BytesToRead > 0) this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new delegate1(this.process_comm_receive));
                 // 0x55 is the frame header used in both directions. Any other first byte is
                 // reported as bad data.
                 if (buf_rx[0] == 0x55)

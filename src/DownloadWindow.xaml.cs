@@ -41,17 +41,18 @@ namespace CalvoVel
             int num_temp = com1.BytesToRead;
             try
             {
-                com1.Read(buf_rx, rx_cnt, num_temp);
+                rx_cnt += com1.Read(buf_rx, rx_cnt, Math.Min(num_temp, 10 - rx_cnt));
             }
             catch
             {
                 MessageBox.Show("致命错误，软件崩溃T.T", "提示");
             }
-            rx_cnt = rx_cnt + num_temp;
 
             if (rx_cnt >= 10)
             {
                 rx_cnt = 0;
+                // Bytes past this frame were left in the port; another pass reads them.
+                if (com1.BytesToRead > 0) this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new delegate1(process_comm_receive));
                 // The driver answers with 0x55 0x5f; anything else is reported.
                 if (buf_rx[0] != 0x55 || buf_rx[1] != 0x5f)
                 {

@@ -47,19 +47,20 @@ namespace CalvoVel
             try
             {
                 // Bytes are appended at rx_cnt until a full 10-byte frame has been collected.
-                com1.Read(buf_rx, rx_cnt, num_temp);
+                rx_cnt += com1.Read(buf_rx, rx_cnt, Math.Min(num_temp, 10 - rx_cnt));
             }
             catch
             {
                 MessageBox.Show("致命错误，软件崩溃T.T", "提示");
             }
 
-            rx_cnt = rx_cnt + num_temp;
 
             // The first 10 bytes are read as one reply, and the counter restarts for the next one.
             if (rx_cnt >= 10)
             {
                 rx_cnt = 0;
+                // Bytes past this frame were left in the port; another pass reads them.
+                if (com1.BytesToRead > 0) this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new delegate1(process_comm_receive));
                 //判断蜂鸣器状态数据是否落下
                 if (buf_rx[0] == 0x55 && buf_rx[1] == 0x73 &&buf_rx[3] == 0x00 && buf_rx[4] == 0x00
                     && buf_rx[5] == 0x00 && buf_rx[6] == 0x00 && buf_rx[7] == 0x00 && buf_rx[8] == 0x00 && buf_rx[9] == 0x00)

@@ -48,20 +48,21 @@ namespace CalvoVel
 
             try
             {
-                com1.Read(buf_rx, rx_cnt, num_temp);
+                rx_cnt += com1.Read(buf_rx, rx_cnt, Math.Min(num_temp, 10 - rx_cnt));
             }
             catch
             {
                 MessageBox.Show("致命错误，软件崩溃T.T", "提示");
             }
 
-            rx_cnt = rx_cnt + num_temp;
 
             // A reply is handled only once at least 10 bytes have arrived. The counter is then
             // reset, so the next reply is stored from index 0 again.
             if (rx_cnt >= 10)
             {
                 rx_cnt = 0;
+                // Bytes past this frame were left in the port; another pass reads them.
+                if (com1.BytesToRead > 0) this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new delegate1(process_comm_receive));
                 // A valid reply echoes the read command (0x55 0x78) with a zero tail. Anything
                 // else is reported as bad data, and the fields are left unchanged.
                 if(buf_rx[0] == 0x55 && buf_rx[1] == 0x78 &&  buf_rx[6] == 0x00 && buf_rx[7] == 0x00 && buf_rx[8] == 0x00 && buf_rx[9] == 0x00)

@@ -62,18 +62,19 @@ namespace CalvoVel
             b = com1.BytesToRead;
             try
             {
-                com1.Read(buf_rx, rx_cnt, b);
+                rx_cnt += com1.Read(buf_rx, rx_cnt, Math.Min(b, 10 - rx_cnt));
             }
             catch
             {
                 MessageBox.Show("致命错误，软件崩溃T.T", "提示");
             }
-            rx_cnt = (int)(rx_cnt + b);
             // Only the first 10 accumulated bytes are judged. The count restarts at zero, so the
             // next read overwrites buf_rx from its start.
             if (rx_cnt >= 10)
             {
                 rx_cnt = 0;
+                // Bytes past this frame were left in the port; another pass reads them.
+                if (com1.BytesToRead > 0) this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new delegate1(process_comm_receive));
                 // Replies are 10-byte frames that start with 0x55 and carry the request code in
                 // byte 1. For 0x76, byte 2 holds the hall sequence and bytes 3 to 9 must be zero.
                 // Any other frame only shows an error.

@@ -45,16 +45,17 @@ namespace CalvoVel
             b = com1.BytesToRead;
             try
             {
-                com1.Read(buf_rx, rx_cnt, b);
+                rx_cnt += com1.Read(buf_rx, rx_cnt, Math.Min(b, 10 - rx_cnt));
             }
             catch
             {
                 MessageBox.Show("致命错误，软件崩溃T.T", "提示");
             }
-            rx_cnt = (int)(rx_cnt + b);
             if (rx_cnt >= 10)
             {
                 rx_cnt = 0;
+                // Bytes past this frame were left in the port; another pass reads them.
+                if (com1.BytesToRead > 0) this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new delegate1(process_comm_receive));
                 if (buf_rx[0] == 0x23 && buf_rx[1] == 0x0B)
                 {
                     // Each feedback frame is answered at once with the same 0x0A code the feedback

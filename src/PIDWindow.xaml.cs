@@ -287,10 +287,9 @@ namespace CalvoVel
         public void process_comm_receive()
         {
             int n = com1.BytesToRead; //先记录下来，避免某种原因，人为的更改了BytesToRead的数值
-            // BytesToRead is added up across events, and a frame is read only once at least 10
-            // bytes have been counted. Resetting to 0 drops any count above 10 from rx_cnt,
-            // although those bytes are still waiting in the port's buffer for the next Read.
-            rx_cnt += n;
+            // BytesToRead already counts every byte waiting in the port, earlier ones included, so
+            // a frame is read only once 10 bytes are waiting and Read then fills all 10.
+            rx_cnt = n;
 
             if (rx_cnt >= 10)
             {
@@ -299,11 +298,14 @@ namespace CalvoVel
                 {
                     // Only the first 10 bytes of the 100-byte buffer are ever filled or checked.
                     com1.Read(buf_rx, 0, 10);
+                    // A further frame that is already waiting gets its own pass.
+                    if (com1.BytesToRead >= 10) Dispatcher.BeginInvoke(DispatcherPriority.Normal, new delegate1(process_comm_receive));
                 }
                 catch
                 {
                     // 暂时无法处理
                     MessageBox.Show("致命错误，软件崩溃T.T", "提示");
+                    return;
                 }
                 if ((buf_rx[0] == 0x55) && (buf_rx[1] == 0x60) && (buf_rx[6] == 0x00) && (buf_rx[7] == 0x00) && (buf_rx[8] == 0x00) && (buf_rx[9] == 0x00))//电流环P
                 {

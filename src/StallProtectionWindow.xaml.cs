@@ -55,20 +55,21 @@ namespace CalvoVel
             {
                 // Appends at rx_cnt, so a frame split over several DataReceived events is stitched
                 // back together in order.
-                com1.Read(buf_rx, rx_cnt, n);    //读取数据output
+                rx_cnt += com1.Read(buf_rx, rx_cnt, Math.Min(n, 10 - rx_cnt));    //读取数据output
             }
             catch
             {
                 MessageBox.Show("致命错误，软件崩溃T.T", "提示");
             }
 
-            rx_cnt += n;    //字节计数
 
             // Frames are 10 bytes long; the count resets here so the next frame starts again at
             // index 0.
             if (rx_cnt >= 10)  //接收完毕
             {
                 rx_cnt = 0;
+                // Bytes past this frame were left in the port; another pass reads them.
+                if (com1.BytesToRead > 0) this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new delegate1(process_comm_receive));
 
                 // A reply is accepted only with 0x55, 0x49 in bytes 0-1 and 0x55 in byte 3. Byte 2
                 // carries the on/off state and bytes 4-9 hold three big-endian 16-bit values.

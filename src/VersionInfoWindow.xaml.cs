@@ -56,18 +56,19 @@ namespace CalvoVel
             // checked.
             try
             {
-                com1.Read(buf_rx, rx_cnt, n);    //读取数据output
+                rx_cnt += com1.Read(buf_rx, rx_cnt, Math.Min(n, 10 - rx_cnt));    //读取数据output
             }
             catch
             {
                 MessageBox.Show("致命错误，软件崩溃T.T", "提示");
             }
 
-            rx_cnt += n;    //字节计数
 
             if (rx_cnt >= 10)  //接收完毕
             {
                 rx_cnt = 0;
+                // Bytes past this frame were left in the port; another pass reads them.
+                if (com1.BytesToRead > 0) this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new delegate1(process_comm_receive));
 
                 // A firmware reply needs 0x55, 0x71 in bytes 0-1 and zeros in bytes 6-9. Byte 2 is
                 // the high byte of the year, byte 3 the low byte, byte 4 the month and byte 5 the
