@@ -188,6 +188,7 @@ namespace CalvoVel
 
         private void Button_Read_P1_Click(object sender, RoutedEventArgs e)
         {
+            com1.DataReceived -= new SerialDataReceivedEventHandler(comm_DataReceived);
             com1.DataReceived += new SerialDataReceivedEventHandler(comm_DataReceived);
             // The read request is the function code with all payload bytes zero. The device
             // answers with a frame in the same layout.
@@ -199,6 +200,7 @@ namespace CalvoVel
 
         private void Button_Write_P1_Click(object sender, RoutedEventArgs e)
         {
+            com1.DataReceived -= new SerialDataReceivedEventHandler(comm_DataReceived);
             com1.DataReceived += new SerialDataReceivedEventHandler(comm_DataReceived);
             if (RadioButton_NotUse.IsChecked == true)
             {
@@ -242,6 +244,7 @@ namespace CalvoVel
 
         private void Button_Read_P2_Click(object sender, RoutedEventArgs e)
         {
+            com1.DataReceived -= new SerialDataReceivedEventHandler(comm_DataReceived);
             com1.DataReceived += new SerialDataReceivedEventHandler(comm_DataReceived);
             // The parameter read request is code 0x4B with a zero payload. The reply is decoded in
             // process_comm_receive.
@@ -259,6 +262,7 @@ namespace CalvoVel
             int PWM_int = 0;
             int Current_int = 0;
 
+            com1.DataReceived -= new SerialDataReceivedEventHandler(comm_DataReceived);
             com1.DataReceived += new SerialDataReceivedEventHandler(comm_DataReceived);
             buf_tx[0] = 0x55; buf_tx[1] = 0x4B;
             // All four fields must parse before any byte is changed. If one fails, nothing is sent

@@ -355,6 +355,7 @@ namespace CalvoVel
         {
             // Every send button adds the receive handler before writing, so a reply is handled
             // whichever button is pressed first.
+            com1.DataReceived -= new SerialDataReceivedEventHandler(comm_DataReceived);
             com1.DataReceived += new SerialDataReceivedEventHandler(comm_DataReceived);
             // A read request is the command byte with eight zero data bytes. The driver answers
             // with a frame that has the same command byte.
@@ -373,6 +374,7 @@ namespace CalvoVel
         }
         private void Button_CTL1_CTL2_Function_Write_Click(object sender, RoutedEventArgs e)//写入CTL1和CTL2的功能
         {
+            com1.DataReceived -= new SerialDataReceivedEventHandler(comm_DataReceived);
             com1.DataReceived += new SerialDataReceivedEventHandler(comm_DataReceived);
             // The button starts disabled and is enabled once an option is checked, so byte 2 is
             // always set here.
@@ -570,6 +572,7 @@ namespace CalvoVel
 
         private void Button_CLK_DIR_Read_Click(object sender, RoutedEventArgs e)
         {
+            com1.DataReceived -= new SerialDataReceivedEventHandler(comm_DataReceived);
             com1.DataReceived += new SerialDataReceivedEventHandler(comm_DataReceived);
             buf_tx[0] = 0x55;//帧头
             buf_tx[1] = 0x6c;//数据指令
@@ -590,6 +593,7 @@ namespace CalvoVel
         /// </summary>
         private void Button_CLK_DIR_Write_Click(object sender, RoutedEventArgs e)
         {
+            com1.DataReceived -= new SerialDataReceivedEventHandler(comm_DataReceived);
             com1.DataReceived += new SerialDataReceivedEventHandler(comm_DataReceived);
             buf_tx[0] = 0x55;//帧头
             buf_tx[1] = 0x6c;//数据指令
@@ -645,6 +649,7 @@ namespace CalvoVel
 
         private void Button_Master_Encoder_Read_Click(object sender, RoutedEventArgs e)
         {
+            com1.DataReceived -= new SerialDataReceivedEventHandler(comm_DataReceived);
             com1.DataReceived += new SerialDataReceivedEventHandler(comm_DataReceived);
             buf_tx[0] = 0x55;//帧头
             buf_tx[1] = 0x6d;//数据指令
@@ -664,6 +669,7 @@ namespace CalvoVel
         /// </summary>
         private void Button_Master_Encoder_Write_Click(object sender, RoutedEventArgs e)
         {
+            com1.DataReceived -= new SerialDataReceivedEventHandler(comm_DataReceived);
             com1.DataReceived += new SerialDataReceivedEventHandler(comm_DataReceived);
             buf_tx[0] = 0x55;//帧头
             buf_tx[1] = 0x6d;//数据指令
@@ -715,6 +721,7 @@ namespace CalvoVel
 
         private void Button_PWM_Input_Read_Click(object sender, RoutedEventArgs e)
         {
+            com1.DataReceived -= new SerialDataReceivedEventHandler(comm_DataReceived);
             com1.DataReceived += new SerialDataReceivedEventHandler(comm_DataReceived);
             buf_tx[0] = 0x55;//帧头
             buf_tx[1] = 0x6e;//数据指令
@@ -735,6 +742,7 @@ namespace CalvoVel
         /// </summary>
         private void Button_PWM_Input_Write_Click(object sender, RoutedEventArgs e)
         {
+            com1.DataReceived -= new SerialDataReceivedEventHandler(comm_DataReceived);
             com1.DataReceived += new SerialDataReceivedEventHandler(comm_DataReceived);
             buf_tx[0] = 0x55;//帧头
             buf_tx[1] = 0x6e;//数据指令
@@ -792,6 +800,7 @@ namespace CalvoVel
 
         private void Button_Dbus_Input_Read_Click(object sender, RoutedEventArgs e)
         {
+            com1.DataReceived -= new SerialDataReceivedEventHandler(comm_DataReceived);
             com1.DataReceived += new SerialDataReceivedEventHandler(comm_DataReceived);
             buf_tx[0] = 0x55;//帧头
             buf_tx[1] = 0x6f;//数据指令
@@ -811,6 +820,7 @@ namespace CalvoVel
         /// </summary>
         private void Button_Dbus_Input_Write_Click(object sender, RoutedEventArgs e)
         {
+            com1.DataReceived -= new SerialDataReceivedEventHandler(comm_DataReceived);
             com1.DataReceived += new SerialDataReceivedEventHandler(comm_DataReceived);
             buf_tx[0] = 0x55;//帧头
             buf_tx[1] = 0x6f;//数据指令

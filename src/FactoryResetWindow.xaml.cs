@@ -211,6 +211,7 @@ namespace CalvoVel
         private void Button_Write_Beep_Status_Click(object sender, RoutedEventArgs e)
         {
             //修改蜂鸣器状态
+            com1.DataReceived -= new System.IO.Ports.SerialDataReceivedEventHandler(this.comm_DataReceived);
             com1.DataReceived += new System.IO.Ports.SerialDataReceivedEventHandler(this.comm_DataReceived);
             // Only the checked option is encoded (0x01 for on, 0x02 for off). With neither option
             // checked, nothing is sent.
@@ -240,6 +241,7 @@ namespace CalvoVel
 
         private void Button_Read_Beep_Status_Click(object sender, RoutedEventArgs e)
         {
+            com1.DataReceived -= new System.IO.Ports.SerialDataReceivedEventHandler(this.comm_DataReceived);
             com1.DataReceived += new System.IO.Ports.SerialDataReceivedEventHandler(this.comm_DataReceived);
             // Read request for the beep state: command 0x73 with a zero payload.
             buf_tx[0] = 0x55;
@@ -292,6 +294,7 @@ namespace CalvoVel
         private void Button_Read_PWM_Frequency_Click(object sender, RoutedEventArgs e)
         {
             // Read request for the PWM frequency: command 0x74 with a zero payload.
+            com1.DataReceived -= new System.IO.Ports.SerialDataReceivedEventHandler(this.comm_DataReceived);
             com1.DataReceived += new System.IO.Ports.SerialDataReceivedEventHandler(this.comm_DataReceived);
             buf_tx[0] = 0x55;
             buf_tx[1] = 0x74;
@@ -308,6 +311,7 @@ namespace CalvoVel
 
         private void Button_Write_PWM_Frequency_Click(object sender, RoutedEventArgs e)
         {
+            com1.DataReceived -= new System.IO.Ports.SerialDataReceivedEventHandler(this.comm_DataReceived);
             com1.DataReceived += new System.IO.Ports.SerialDataReceivedEventHandler(this.comm_DataReceived);
             // 0x01 means 14.4 kHz and 0x02 means 28.8 kHz. With no option checked, nothing is
             // sent.
@@ -353,6 +357,7 @@ namespace CalvoVel
         private void Button_Read_Locking_State_Click(object sender, RoutedEventArgs e)
         {
             // Read request for the power-on lock setting: command 0x79 with a zero payload.
+            com1.DataReceived -= new System.IO.Ports.SerialDataReceivedEventHandler(this.comm_DataReceived);
             com1.DataReceived += new System.IO.Ports.SerialDataReceivedEventHandler(this.comm_DataReceived);
             buf_tx[0] = 0x55;
             buf_tx[1] = 0x79;
@@ -369,6 +374,7 @@ namespace CalvoVel
 
         private void Button_Write_Locking_State_Click(object sender, RoutedEventArgs e)
         {
+            com1.DataReceived -= new System.IO.Ports.SerialDataReceivedEventHandler(this.comm_DataReceived);
             com1.DataReceived += new System.IO.Ports.SerialDataReceivedEventHandler(this.comm_DataReceived);
             // 0x01 locks the motor at power-on and 0x02 releases it. With no option checked,
             // nothing is sent.

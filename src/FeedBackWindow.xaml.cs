@@ -161,6 +161,7 @@ namespace CalvoVel
         private void Button_Read_Parameters_Click(object sender, RoutedEventArgs e)
         {
             // Replies are handled only after a read has attached the receive handler.
+            com1.DataReceived -= new System.IO.Ports.SerialDataReceivedEventHandler(this.comm_DataReceived);
             com1.DataReceived += new System.IO.Ports.SerialDataReceivedEventHandler(this.comm_DataReceived);
             // Read request: command 0x78 with an all-zero payload. The driver answers with a frame
             // of the same 10-byte layout.

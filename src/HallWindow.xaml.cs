@@ -114,6 +114,7 @@ namespace CalvoVel
                 Button_Turn_Opposite.IsEnabled = false;
                 Button_Read_Parameters.IsEnabled = false;
                 Button_Write_Parameters.IsEnabled = false;
+                com1.DataReceived -= new SerialDataReceivedEventHandler(comm_DataReceived);
                 com1.DataReceived += new SerialDataReceivedEventHandler(comm_DataReceived);
                 buf_tx[0] = 0x55; buf_tx[1] = 0x77; buf_tx[2] = 0x00; buf_tx[3] = 0x00; buf_tx[4] = 0x00;
                 buf_tx[5] = 0x00; buf_tx[6] = 0x00; buf_tx[7] = 0x00; buf_tx[8] = 0x00; buf_tx[9] = 0x00;
@@ -189,6 +190,7 @@ namespace CalvoVel
         }
         private void Button_Read_Parameters_Click(object sender, RoutedEventArgs e)
         {
+            com1.DataReceived -= new SerialDataReceivedEventHandler(comm_DataReceived);
             com1.DataReceived += new SerialDataReceivedEventHandler(comm_DataReceived);
             buf_tx[0] = 0x55; buf_tx[1] = 0x76; buf_tx[2] = 0x00; buf_tx[3] = 0x00; buf_tx[4] = 0x00;
             buf_tx[5] = 0x00; buf_tx[6] = 0x00; buf_tx[7] = 0x00; buf_tx[8] = 0x00; buf_tx[9] = 0x00;

@@ -189,6 +189,7 @@ namespace CalvoVel
 
             // The handler is attached just before the feedback request so that its replies are
             // parsed.
+            com1.DataReceived -= new SerialDataReceivedEventHandler(comm_DataReceived);
             com1.DataReceived += new SerialDataReceivedEventHandler(comm_DataReceived);
             buf_tx[0] = 0x23;
             buf_tx[1] = 0x0A;

@@ -271,6 +271,7 @@ namespace CalvoVel
 
             // The driver's reply to the write is parsed by process_comm_receive like a read reply,
             // which refreshes the boxes.
+            com1.DataReceived -= new SerialDataReceivedEventHandler(comm_DataReceived);
             com1.DataReceived += new SerialDataReceivedEventHandler(comm_DataReceived);
 
             buf_tx[0] = 0x55;
@@ -312,6 +313,7 @@ namespace CalvoVel
         private void Button_Read_Parameters_Click(object sender, RoutedEventArgs e)
         {
             // The reply is handled by process_comm_receive.
+            com1.DataReceived -= new SerialDataReceivedEventHandler(comm_DataReceived);
             com1.DataReceived += new SerialDataReceivedEventHandler(comm_DataReceived);
 
             // A read request is 0x55, 0x49 followed by eight zero bytes.

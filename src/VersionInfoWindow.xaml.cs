@@ -107,6 +107,7 @@ namespace CalvoVel
 
         private void Button_Read_Firmware_Version_Click(object sender, RoutedEventArgs e)
         {
+            com1.DataReceived -= new SerialDataReceivedEventHandler(comm_DataReceived);
             com1.DataReceived += new SerialDataReceivedEventHandler(comm_DataReceived);
 
             // The request is 0x55, 0x71, four zero bytes, then four 0xFF bytes.
