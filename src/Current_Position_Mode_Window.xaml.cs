@@ -323,8 +323,8 @@ namespace CalvoVel
 
             //以空白字符为分隔符拆分字符串
             string[] strings = receive_str.Split();
-            // j starts at -1 and counts every token, empty ones included, so the x-axis is the
-            // token index and not a sample index.
+            // j starts at -1 and counts the skipped first token and each plotted sample, so the
+            // x-axis is the sample index.
             Int32 j = -1;
             Int32 y_print = 0;
             int flag = 0;
@@ -339,15 +339,19 @@ namespace CalvoVel
                 {
                     try
                     {
-                        // A token that fails to parse leaves y_print at its previous value, so the
-                        // point repeats the last good value instead of being dropped.
+                        // A token that fails to parse is dropped.
                         y_print = Convert.ToInt32(s);
                     }
                     catch
                     {
+                        continue;
                     }
                     Point p = new Point(j, y_print);
                     observable1.AppendAsync(Dispatcher, p);
+                }
+                else
+                {
+                    continue;
                 }
                 j += 1;
             }
@@ -455,10 +459,19 @@ namespace CalvoVel
 
                         // The file is opened in append mode, so saving to an existing file adds to
                         // it instead of overwriting it.
-                        StreamWriter file = new StreamWriter(sLogFile.FileName, true);
-                        // 写文件，用换行分隔即可
-                        file.WriteLine(TextBox_RxWindow.Text);
-                        file.Close();
+                        try
+                        {
+                            using (StreamWriter file = new StreamWriter(sLogFile.FileName, true))
+                            {
+                                // 写文件，用换行分隔即可
+                                file.WriteLine(TextBox_RxWindow.Text);
+                            }
+                        }
+                        catch
+                        {
+                            MessageBox.Show("写入失败！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+                            return;
+                        }
 
                         //自动延时关闭消息提示框
                         StartKiller(1000);

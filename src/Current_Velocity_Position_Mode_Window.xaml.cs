@@ -358,19 +358,18 @@ namespace CalvoVel
                     //过滤不合法数据
                     if (items == "" || items == "-")
                     {
-
+                        continue;
                     }
                     else
                     {
                         try
                         {
-                            // If a token does not parse, newtick keeps its previous value and that
-                            // value is plotted again.
+                            // A token that does not parse is skipped and adds no point.
                             newtick = Convert.ToInt32(items);   //转换数值
                         }
                         catch
                         {
-
+                            continue;
                         }
 
                         dot = new Point(oldtick, newtick);
@@ -492,9 +491,18 @@ namespace CalvoVel
                     {
                         // The second argument is true, so the text is appended to an existing file
                         // rather than overwriting it.
-                        StreamWriter sw = new StreamWriter(sfd.FileName, true);
-                        sw.WriteLine(TextBox_RxWindow.Text);
-                        sw.Close();
+                        try
+                        {
+                            using (StreamWriter sw = new StreamWriter(sfd.FileName, true))
+                            {
+                                sw.WriteLine(TextBox_RxWindow.Text);
+                            }
+                        }
+                        catch
+                        {
+                            MessageBox.Show("写入失败！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+                            return;
+                        }
 
                         StartKiller(1000);
                         MessageBox.Show("写入成功,请打开文件查看！", "提示", MessageBoxButton.OK, MessageBoxImage.Information);

@@ -402,18 +402,16 @@ namespace CalvoVel
                     head_flag = 1;
                     continue;
                 }
-                // i advances for every token after the first, including empty ones, so x is the
-                // token index and gaps leave holes in x.
-                i++;
                 if ((s != "") && (s != "-"))
                 {
                     try
                     {
-                        // If conversion fails, parent_cnt keeps the previous value, so bad tokens
-                        // repeat the last good y instead of being dropped.
+                        // A token that does not convert is dropped.
                         parent_cnt = System.Convert.ToInt32(s);
                     }
-                    catch { }
+                    catch { continue; }
+                    // i advances only for plotted samples, so x is the sample index.
+                    i++;
                     datap = new System.Windows.Point(i, parent_cnt);
                     src_velo.AppendAsync(base.Dispatcher, datap);
                 }
@@ -445,9 +443,18 @@ namespace CalvoVel
             {
                 // The second argument true opens the file in append mode, so saving to an existing
                 // file adds to its end.
-                System.IO.StreamWriter write_sw = new System.IO.StreamWriter(dlg.FileName, true);
-                write_sw.WriteLine(TextBox_RxWindow.Text);
-                write_sw.Close();
+                try
+                {
+                    using (System.IO.StreamWriter write_sw = new System.IO.StreamWriter(dlg.FileName, true))
+                    {
+                        write_sw.WriteLine(TextBox_RxWindow.Text);
+                    }
+                }
+                catch
+                {
+                    MessageBox.Show("写入失败！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    return;
+                }
                 StartKiller(1000);
                 MessageBox.Show("写入成功,请打开文件查看！", "提示", MessageBoxButton.OK, MessageBoxImage.Information);//提示
             }

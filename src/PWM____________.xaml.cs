@@ -75,9 +75,8 @@ namespace CalvoVel
             ChartPlotter_Data.Viewport.FitToView();
             string wholeString = (TextBox_RxWindow).ToString();
             string[] everyone = wholeString.Split();
-            // x starts at -1 and rises for every token, skipped ones included, so x is the token's
-            // position in the split. The first token is always skipped. A token that fails to
-            // parse is plotted with the previous y.
+            // x starts at -1 and rises for the skipped first token and for each plotted sample, so
+            // x is the sample index. Empty tokens and tokens that fail to parse are dropped.
             int x = -1, y = 0;int n = 0;Point p;
             foreach (string e in everyone)
             {
@@ -94,12 +93,16 @@ namespace CalvoVel
                         }
                         catch
                         {
-
+                            continue;
                         }
                         p = new Point(x, y);
                         // Points are appended through the Dispatcher, so the chart updates on the
                         // UI thread.
                         dataSource.AppendAsync(this.Dispatcher, p);
+                    }
+                    else
+                    {
+                        continue;
                     }
                 }
                 x++;
@@ -432,9 +435,18 @@ namespace CalvoVel
                 {
                     // The true argument opens the file in append mode, so saving to an existing
                     // file adds to its end.
-                    StreamWriter writer = new StreamWriter(sfd.FileName, true);         //创建写入文件实例
-                    writer.WriteLine(TextBox_RxWindow.Text);
-                    writer.Close();
+                    try
+                    {
+                        using (StreamWriter writer = new StreamWriter(sfd.FileName, true))         //创建写入文件实例
+                        {
+                            writer.WriteLine(TextBox_RxWindow.Text);
+                        }
+                    }
+                    catch
+                    {
+                        MessageBox.Show("写入失败！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+                        return;
+                    }
                     StartKiller(1000);
                     MessageBox.Show("写入成功,请打开文件查看！", "提示", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 }

@@ -449,7 +449,7 @@ namespace CalvoVel
             string[] TxData = rx_text.Split();
 
             // Starts at -1 because x is also incremented for the skipped first token. The first
-            // real sample therefore lands at x = 0.
+            // real sample therefore lands at x = 0, and only plotted samples advance x after it.
             int x = -1; //数组现实从 0 开始
             int data = 0;
             Point p1;
@@ -464,12 +464,12 @@ namespace CalvoVel
                 {
                     try
                     {
-                        // If a token does not parse, data keeps the previous sample's value, and a
-                        // point is still added at this x.
+                        // A token that does not parse is skipped and adds no point.
                         data = Convert.ToInt32(item);
                     }
                     catch
                     {
+                        continue;
                     }
 
                     p1 = new Point(x, data);
@@ -477,6 +477,10 @@ namespace CalvoVel
 
                     src1.AppendAsync(Dispatcher, p1);
 
+                }
+                else
+                {
+                    continue;
                 }
                 x++;
             }
@@ -590,10 +594,18 @@ namespace CalvoVel
                     {
                         // Opens in append mode, so choosing an existing file adds to its end
                         // instead of replacing it.
-                        StreamWriter writer = new StreamWriter(aDialog.FileName, true);
-                        writer.WriteLine(TextBox_RxWindow.Text);
-
-                        writer.Close();
+                        try
+                        {
+                            using (StreamWriter writer = new StreamWriter(aDialog.FileName, true))
+                            {
+                                writer.WriteLine(TextBox_RxWindow.Text);
+                            }
+                        }
+                        catch
+                        {
+                            System.Windows.MessageBox.Show("写入失败！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+                            return;
+                        }
 
                         StartKiller(1000);
                         System.Windows.MessageBox.Show("写入成功,请打开文件查看！", "提示", MessageBoxButton.OK, MessageBoxImage.Asterisk);
