@@ -555,9 +555,9 @@ namespace CalvoVel
 
         private void Button_Read_Reset_Click(object sender, RoutedEventArgs e)
         {
-            this.Close();
             // Starts a fresh copy of the same executable that is running now.
             System.Diagnostics.Process.Start(System.Reflection.Assembly.GetExecutingAssembly().Location);
+            this.Close();
         }
 
         private void RadioButton_PWM_Checked(object sender, RoutedEventArgs e)

@@ -93,8 +93,8 @@ namespace CalvoVel
 
         private void Button_Restart_Click(object sender, RoutedEventArgs e)
         {
-            this.Close();
             Process.Start(Assembly.GetExecutingAssembly().Location);
+            this.Close();
         }
 
         private void BaudRateSetWindow_Unloaded(object sender, RoutedEventArgs e)

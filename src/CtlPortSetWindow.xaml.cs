@@ -562,8 +562,8 @@ namespace CalvoVel
         /// </summary>
         private void Button_Restart_Click(object sender, RoutedEventArgs e)//重启软件按钮
         {
-            this.Close();
             System.Diagnostics.Process.Start(System.Reflection.Assembly.GetExecutingAssembly().Location);
+            this.Close();
 
         }
 

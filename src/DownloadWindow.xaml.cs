@@ -95,8 +95,8 @@ namespace CalvoVel
 
         private void Button_Restart_Click(object sender, RoutedEventArgs e)
         {
-            this.Close();
             Process.Start(Assembly.GetExecutingAssembly().Location);
+            this.Close();
         }
 
         private void DownloadWindow_Unloaded(object sender, RoutedEventArgs e)

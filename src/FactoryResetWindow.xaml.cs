@@ -185,9 +185,10 @@ namespace CalvoVel
 
         private void Button_Restart_Click(object sender, RoutedEventArgs e)
         {
-            // Closing runs the Unloaded handler, which sends the leave-configuration frame.
-            this.Close();
+            // The new instance is started first, because closing runs the Unloaded handler, which
+            // sends the leave-configuration frame and ends this process.
             Process.Start(Assembly.GetExecutingAssembly().Location);
+            this.Close();
         }
 
         private void Factory_Reset_Window_Unloaded(object sender, RoutedEventArgs e)

@@ -100,10 +100,10 @@ namespace CalvoVel
 
         private void Button_Reset_Click(object sender, RoutedEventArgs e)
         {
-            // Closing the window raises Unloaded, which sends the leave-configuration frame before
-            // anything else runs.
-            this.Close();
+            // The new instance is started first: closing the window raises Unloaded, which sends the
+            // leave-configuration frame and ends this process.
             Process.Start(Assembly.GetExecutingAssembly().Location);
+            this.Close();
         }
 
         private void FeedBackWindow_Unloaded(object sender, RoutedEventArgs e)

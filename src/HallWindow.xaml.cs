@@ -128,8 +128,8 @@ namespace CalvoVel
         }
         private void Button_Reset_Click(object sender, RoutedEventArgs e)
         {
-            this.Close();
             System.Diagnostics.Process.Start(System.Reflection.Assembly.GetExecutingAssembly().Location);
+            this.Close();
         }
         public const int WM_CLOSE = 0x10;
         [DllImport("user32.dll", CharSet = System.Runtime.InteropServices.CharSet.Auto)]

@@ -130,8 +130,8 @@ namespace CalvoVel
 
         private void Button_Restart_Click(object sender, RoutedEventArgs e)
         {
-            this.Close();
             System.Diagnostics.Process.Start(System.Reflection.Assembly.GetExecutingAssembly().Location);
+            this.Close();
         }
 
         private void Button_Next_Click(object sender, RoutedEventArgs e)

@@ -134,8 +134,8 @@ namespace CalvoVel
 
         private void Button_Restart_Click(object sender, RoutedEventArgs e)
         {
-            this.Close();
             Process.Start(Assembly.GetExecutingAssembly().Location);
+            this.Close();
         }
 
         private void NumberWindow_Unloaded(object sender, RoutedEventArgs e)

@@ -1361,9 +1361,9 @@ namespace CalvoVel
 
         private void Button_Restart_Click(object sender, RoutedEventArgs e)
         {
-            // The new instance is started only after Close returns.
-            Close();
+            // The new instance is started before Close, whose Unloaded handler ends this process.
             System.Diagnostics.Process.Start(System.Reflection.Assembly.GetExecutingAssembly().Location); //重启
+            Close();
         }
 
         private void ComboBox_VelocityTime_SelectionChanged(object sender, SelectionChangedEventArgs e)

@@ -332,9 +332,9 @@ namespace CalvoVel
 
         private void Button_Restart_Click(object sender, RoutedEventArgs e)
         {
-            this.Close();
             // Starts a new copy of this executable from its own location.
             Process.Start(System.Reflection.Assembly.GetExecutingAssembly().Location);
+            this.Close();
         }
 
         private void RadioButton_Close_Function_Checked(object sender, RoutedEventArgs e)

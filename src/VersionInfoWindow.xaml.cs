@@ -126,8 +126,8 @@ namespace CalvoVel
 
         private void Button_Restart_Click(object sender, RoutedEventArgs e)
         {
-            this.Close();
             Process.Start(System.Reflection.Assembly.GetExecutingAssembly().Location);
+            this.Close();
         }
 
         private void Button_Enter_SyvoRio_Click(object sender, RoutedEventArgs e)
