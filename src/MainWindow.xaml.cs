@@ -21,12 +21,11 @@ namespace CalvoVel
         {
             InitializeComponent();
 
-            string filePathEXE = "CalvoVel.exe";
-            string filePathDll = "DynamicDataDisplay.dll";
+            string filePathEXE = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CalvoVel.exe");
+            string filePathDll = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DynamicDataDisplay.dll");
             FileInfo fileEXE = new FileInfo(filePathEXE);
-            // Uses the relative file name, so the date comes from the exe in the current working
-            // directory; if the file is absent, FileInfo reports a placeholder date instead of
-            // throwing.
+            // Both files are looked up in the program's own folder, whatever the working folder;
+            // if the exe is absent, FileInfo reports a placeholder date instead of throwing.
             TextBlock_Version_Date.Text = fileEXE.LastWriteTime.Date.ToLongDateString();
             FileInfo fileDll = new FileInfo(filePathDll);     // 用FileInfo类检测一个文件的状态
             if (!fileDll.Exists)

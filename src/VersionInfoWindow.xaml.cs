@@ -33,9 +33,9 @@ namespace CalvoVel
             com1.RtsEnable = true;        //RTS高， RS485设为接收
             com1.NewLine = "/r/n";        //换行/r/n
             
-            string path_name = "CalvoVel.exe"; 
-            // A relative path, so the file is looked up in the current working directory. The
-            // tool's date shown is that file's last-write date.
+            string path_name = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CalvoVel.exe"); 
+            // The file is looked up in the program's own folder. The tool's date shown is that
+            // file's last-write date.
             FileInfo fileinfo = new FileInfo(path_name);                         
             TextBox_DRV_Version.Text = fileinfo.LastWriteTime.Date.ToLongDateString();
         }
