@@ -445,6 +445,11 @@ namespace CalvoVel
                         tmp = 255;
                         TextBox_DeadVoltage.Text = tmp.ToString();
                     }
+                    if (tmp < 0)
+                    {
+                        tmp = 0;
+                        TextBox_DeadVoltage.Text = tmp.ToString();
+                    }
                 }
                 catch
                 {
@@ -508,6 +513,11 @@ namespace CalvoVel
                         tmp = 100;
                         TextBox_PWM_Limit.Text = tmp.ToString();
                     }
+                    if (tmp < 0)
+                    {
+                        tmp = 0;
+                        TextBox_PWM_Limit.Text = tmp.ToString();
+                    }
                 }
                 catch
                 {
@@ -538,6 +548,11 @@ namespace CalvoVel
                     if (tmp >= 2000)
                     {
                         tmp = 2000;
+                        TextBox_Current_Limit.Text = tmp.ToString();
+                    }
+                    if (tmp < 0)
+                    {
+                        tmp = 0;
                         TextBox_Current_Limit.Text = tmp.ToString();
                     }
                 }

@@ -132,12 +132,17 @@ namespace CalvoVel
                 // Red marks a value edited since the last read.
                 TextBox_Encoder_Parameter.Foreground = Brushes.Red;
                 current_value = int.Parse(TextBox_Encoder_Parameter.Text);
-                // The clamp to 60000 keeps the value within the two bytes it is sent in (max
+                // The clamp to 0..60000 keeps the value within the two bytes it is sent in (max
                 // 65535). Setting Text raises this handler again with the clamped value.
                 if(current_value > 60000)
                 {
                     current_value = 60000;
                     TextBox_Encoder_Parameter.Text = Convert.ToString(60000);
+                }
+                if (current_value < 0)
+                {
+                    current_value = 0;
+                    TextBox_Encoder_Parameter.Text = Convert.ToString(0);
                 }
 
                 TextBox_FourPLL_Parameter.Text = Convert.ToString(current_value * 4);
@@ -230,12 +235,17 @@ namespace CalvoVel
             {
                 TextBox_Current_Resolution.Foreground = Brushes.Red;
                 current_value = int.Parse(TextBox_Current_Resolution.Text);
-                // This uses the same 60000 clamp as the encoder field, so the value fits in two
+                // This uses the same 0..60000 clamp as the encoder field, so the value fits in two
                 // bytes.
                 if (current_value > 60000)
                 {
                     current_value = 60000;
                     TextBox_Current_Resolution.Text = Convert.ToString(60000);
+                }
+                if (current_value < 0)
+                {
+                    current_value = 0;
+                    TextBox_Current_Resolution.Text = Convert.ToString(0);
                 }
             }
             catch
