@@ -54,7 +54,6 @@ namespace CalvoVel
                 MessageBox.Show("致命错误，软件崩溃T.T", "提示");
             }
 
-
             // The first 10 bytes are read as one reply, and the counter restarts for the next one.
             if (rx_cnt >= 10)
             {

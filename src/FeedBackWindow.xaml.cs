@@ -55,7 +55,6 @@ namespace CalvoVel
                 MessageBox.Show("致命错误，软件崩溃T.T", "提示");
             }
 
-
             // A reply is handled only once at least 10 bytes have arrived. The counter is then
             // reset, so the next reply is stored from index 0 again.
             if (rx_cnt >= 10)

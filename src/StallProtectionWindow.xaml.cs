@@ -62,7 +62,6 @@ namespace CalvoVel
                 MessageBox.Show("致命错误，软件崩溃T.T", "提示");
             }
 
-
             // Frames are 10 bytes long; the count resets here so the next frame starts again at
             // index 0.
             if (rx_cnt >= 10)  //接收完毕

@@ -63,7 +63,6 @@ namespace CalvoVel
                 MessageBox.Show("致命错误，软件崩溃T.T", "提示");
             }
 
-
             if (rx_cnt >= 10)  //接收完毕
             {
                 rx_cnt = 0;
