@@ -568,7 +568,7 @@ namespace CalvoVel
             }
         }
 
-        private void Button_Read_Reset_Click(object sender, RoutedEventArgs e)
+        private void Button_Restart_Click(object sender, RoutedEventArgs e)
         {
             // Starts a fresh copy of the same executable that is running now.
             System.Diagnostics.Process.Start(System.Reflection.Assembly.GetExecutingAssembly().Location);

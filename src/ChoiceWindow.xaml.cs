@@ -76,11 +76,7 @@ namespace CalvoVel
             }           
         }
 
-        /// <summary>
-        /// The handler name must stay spelled as the Loaded attribute in the XAML spells it, or the
-        /// markup will not compile.
-        /// </summary>
-        private void ChioceWindow_Loaded(object sender, RoutedEventArgs e)
+        private void ChoiceWindow_Loaded(object sender, RoutedEventArgs e)
         {
             // NewLine is used only by ReadLine and WriteLine. Write with a byte array ignores it,
             // so it does not affect these frames.

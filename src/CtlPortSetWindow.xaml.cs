@@ -351,7 +351,7 @@ namespace CalvoVel
 
         }
         //********************发送数据**********
-        private void Button_CLT1_CTL2_Function_Read_Click(object sender, RoutedEventArgs e)//读取CTL1和CTL2的功能
+        private void Button_CTL1_CTL2_Function_Read_Click(object sender, RoutedEventArgs e)//读取CTL1和CTL2的功能
         {
             // Every send button adds the receive handler before writing, so a reply is handled
             // whichever button is pressed first.

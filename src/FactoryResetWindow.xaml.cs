@@ -165,7 +165,7 @@ namespace CalvoVel
             Process.Start("http://www.motor-drivers.example/download.html");
         }
 
-        private void Button_Read_Factory_Reset_Click(object sender, RoutedEventArgs e)
+        private void Button_Factory_Reset_Click(object sender, RoutedEventArgs e)
         {
             // Factory reset frame: 0x55 0x67 followed by eight 0x55 bytes. No reply to this frame
             // is parsed.
@@ -190,7 +190,7 @@ namespace CalvoVel
             this.Close();
         }
 
-        private void Factory_Reset_Window_Unloaded(object sender, RoutedEventArgs e)
+        private void FactoryResetWindow_Unloaded(object sender, RoutedEventArgs e)
         {
             // Leave-configuration frame: 0x55 0x55 followed by eight 0xff bytes. It is written
             // before Environment.Exit ends the process.

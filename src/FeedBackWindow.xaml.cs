@@ -97,7 +97,7 @@ namespace CalvoVel
             }
         }
 
-        private void Button_Reset_Click(object sender, RoutedEventArgs e)
+        private void Button_Restart_Click(object sender, RoutedEventArgs e)
         {
             // The new instance is started first: closing the window raises Unloaded, which sends the
             // leave-configuration frame and ends this process.

@@ -126,7 +126,7 @@ namespace CalvoVel
                 MessageBox.Show("正在执行霍尔自学习程序，请不要操作调试软件，完成后软件将自动关闭！", "提示");
             }
         }
-        private void Button_Reset_Click(object sender, RoutedEventArgs e)
+        private void Button_Restart_Click(object sender, RoutedEventArgs e)
         {
             System.Diagnostics.Process.Start(System.Reflection.Assembly.GetExecutingAssembly().Location);
             this.Close();

@@ -167,11 +167,11 @@ namespace CalvoVel
                 ComboBox_Driver.SelectedIndex == 3 || ComboBox_Driver.SelectedIndex == 4 || ComboBox_Driver.SelectedIndex == 5 ||
                 ComboBox_Driver.SelectedIndex == 6)
             {
-                TextBox_Softwate_Name.Text = "直流伺服电机驱动器调试软件";
+                TextBlock_Software_Name.Text = "直流伺服电机驱动器调试软件";
             }
             else if (ComboBox_Driver.SelectedIndex == 7 || ComboBox_Driver.SelectedIndex == 8 || ComboBox_Driver.SelectedIndex == 9)
             {
-                TextBox_Softwate_Name.Text = "有感无刷电机驱动器调试软件";
+                TextBlock_Software_Name.Text = "有感无刷电机驱动器调试软件";
             }
 
             if ((ComboBox_PortName.SelectedIndex != -1) && (ComboBox_BaudRate.SelectedIndex != -1) && (ComboBox_Driver.SelectedIndex != -1))

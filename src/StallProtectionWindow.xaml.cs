@@ -221,7 +221,7 @@ namespace CalvoVel
         }
 
         //输入恢复时间数据为数值型数据
-        private void TextBox_Ret_Time_TextChanged(object sender, TextChangedEventArgs e)
+        private void TextBox_Rec_Time_TextChanged(object sender, TextChangedEventArgs e)
         {
             int value = 0;
             if (Rec_Time_first_in_flag == 0)
