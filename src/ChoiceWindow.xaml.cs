@@ -432,11 +432,9 @@ namespace CalvoVel
             }
             else if (RadioButton_Number.IsChecked == true)
             {
-                // The variable name number is reused in the Download and Hall branches, which is
-                // allowed because each sits in its own block.
-                var number = new NumberWindow(com1, this_driver_version);
+                var number_window = new NumberWindow(com1, this_driver_version);
                 this.Hide();
-                number.Show();
+                number_window.Show();
                 buf[0] = 0x55;
                 buf[1] = 0x5b;
                 buf[2] = 0xff;
@@ -453,9 +451,9 @@ namespace CalvoVel
             {
                 // Download sends 0x5f. Like every other choice, it shares com1 with the download
                 // window.
-                var number = new DownloadWindow(com1, this_driver_version);
+                var download_window = new DownloadWindow(com1, this_driver_version);
                 this.Hide();
-                number.Show();
+                download_window.Show();
                 buf[0] = 0x55;
                 buf[1] = 0x5f;
                 buf[2] = 0xff;
@@ -472,9 +470,9 @@ namespace CalvoVel
             {
                 // This branch is reachable only for versions that leave Hall Sensor visible:
                 // RMBL-501, RMBL-502, RMBL-503, or an unlisted version.
-                var number = new HallWindow(com1, this_driver_version);
+                var hall_window = new HallWindow(com1, this_driver_version);
                 this.Hide();
-                number.Show();
+                hall_window.Show();
                 buf[0] = 0x55;
                 buf[1] = 0x75;
                 buf[2] = 0xff;
