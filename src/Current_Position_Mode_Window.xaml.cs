@@ -311,49 +311,49 @@ namespace CalvoVel
 
         private void Plot_All_Point()
         {
-            ObservableDataSource<Point> observable1 = new ObservableDataSource<Point>();
+            ObservableDataSource<Point> dataSource = new ObservableDataSource<Point>();
             // Each plot adds a new line graph. Only the latest one is kept in datax, and it is
             // removed again on returning to text.
-            datax = ChartPlotter_Data.AddLineGraph(observable1, Colors.Blue, 2, "位置 ");
+            datax = ChartPlotter_Data.AddLineGraph(dataSource, Colors.Blue, 2, "位置 ");
 
             ChartPlotter_Data.Viewport.FitToView();
 
             //获取接收数据的字符串
-            string receive_str = TextBox_RxWindow.ToString();
+            string rx_text = TextBox_RxWindow.ToString();
 
             //以空白字符为分隔符拆分字符串
-            string[] strings = receive_str.Split();
-            // j starts at -1 and counts the skipped first token and each plotted sample, so the
+            string[] tokens = rx_text.Split();
+            // x starts at -1 and counts the skipped first token and each plotted sample, so the
             // x-axis is the sample index.
-            Int32 j = -1;
-            Int32 y_print = 0;
-            int flag = 0;
-            foreach (string s in strings)
+            Int32 x = -1;
+            Int32 y = 0;
+            int head_flag = 0;
+            foreach (string s in tokens)
             {
                 //初始为0，跳过第一位
-                if (flag == 0)
+                if (head_flag == 0)
                 {
-                    flag = 1;
+                    head_flag = 1;
                 }
                 else if ((s != "") && (s != "-"))
                 {
                     try
                     {
                         // A token that fails to parse is dropped.
-                        y_print = Convert.ToInt32(s);
+                        y = Convert.ToInt32(s);
                     }
                     catch
                     {
                         continue;
                     }
-                    Point p = new Point(j, y_print);
-                    observable1.AppendAsync(Dispatcher, p);
+                    Point p = new Point(x, y);
+                    dataSource.AppendAsync(Dispatcher, p);
                 }
                 else
                 {
                     continue;
                 }
-                j += 1;
+                x += 1;
             }
         }
 

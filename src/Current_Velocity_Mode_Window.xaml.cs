@@ -429,11 +429,11 @@ namespace CalvoVel
         {
             ///-------绘制数据-------------
 
-            ObservableDataSource<Point> src1 = new ObservableDataSource<Point>();
+            ObservableDataSource<Point> dataSource = new ObservableDataSource<Point>();
 
             // The graph is kept in datax so that "返回文本" can remove exactly this line. Each plot
             // adds a new one.
-            datax = ChartPlotter_Data.AddLineGraph(src1,
+            datax = ChartPlotter_Data.AddLineGraph(dataSource,
                    Colors.Blue,
                   2,
                   "速度 ");
@@ -441,41 +441,41 @@ namespace CalvoVel
             ChartPlotter_Data.Viewport.FitToView(); //让图形显示到画布大小（锁定纵横坐标值）
 
             // TextBox.ToString() returns the type name followed by the text. That leading
-            // type-name token is skipped by the flag below.
+            // type-name token is skipped by head_flag below.
             string rx_text = TextBox_RxWindow.ToString();
 
             // Split() with no arguments splits on any whitespace, so newlines and spaces between
             // numbers both separate samples.
-            string[] TxData = rx_text.Split();
+            string[] tokens = rx_text.Split();
 
             // Starts at -1 because x is also incremented for the skipped first token. The first
             // real sample therefore lands at x = 0, and only plotted samples advance x after it.
             int x = -1; //数组现实从 0 开始
-            int data = 0;
-            Point p1;
-            int flag = 0;
-            foreach (string item in TxData)
+            int y = 0;
+            Point p;
+            int head_flag = 0;
+            foreach (string s in tokens)
             {
-                if (flag == 0)
+                if (head_flag == 0)
                 {
-                    flag = 1;
+                    head_flag = 1;
                 }
-                else if (item != "" && item != "-")
+                else if (s != "" && s != "-")
                 {
                     try
                     {
                         // A token that does not parse is skipped and adds no point.
-                        data = Convert.ToInt32(item);
+                        y = Convert.ToInt32(s);
                     }
                     catch
                     {
                         continue;
                     }
 
-                    p1 = new Point(x, data);
+                    p = new Point(x, y);
 
 
-                    src1.AppendAsync(Dispatcher, p1);
+                    dataSource.AppendAsync(Dispatcher, p);
 
                 }
                 else

@@ -323,40 +323,40 @@ namespace CalvoVel
         //画图显示
         void Plot_All_Point()
         {
-            var observableDATAX = new ObservableDataSource<Point>();  //载入数据
+            var dataSource = new ObservableDataSource<Point>();  //载入数据
 
             //绘图...
-            datax = ChartPlotter_Data.AddLineGraph(observableDATAX, Colors.Blue, 2, "位置 ");
+            datax = ChartPlotter_Data.AddLineGraph(dataSource, Colors.Blue, 2, "位置 ");
 
 
             //效果拉伸
             ChartPlotter_Data.Viewport.FitToView();
 
             //获取文本换行符分割的字符串
-            string tmp_String = TextBox_RxWindow.ToString();
+            string rx_text = TextBox_RxWindow.ToString();
             // Split(null) splits on any whitespace. Empty entries and a lone "-" are skipped
             // below.
-            string[] X = tmp_String.Split(null);
+            string[] tokens = rx_text.Split(null);
 
 
             //开始识别
-            Int32 oldtick = -1;
-            Int32 newtick = 0;
-            Point dot;
+            Int32 x = -1;
+            Int32 y = 0;
+            Point p;
 
             //第1个数丢弃
-            int tmp_cnt_unlawful = 0;
-            foreach (string items in X)
+            int head_flag = 0;
+            foreach (string s in tokens)
             {
                 // The first token is always dropped.
-                if (tmp_cnt_unlawful == 0)
+                if (head_flag == 0)
                 {
-                    tmp_cnt_unlawful = 1;
+                    head_flag = 1;
                 }
                 else
                 {
                     //过滤不合法数据
-                    if (items == "" || items == "-")
+                    if (s == "" || s == "-")
                     {
                         continue;
                     }
@@ -365,18 +365,18 @@ namespace CalvoVel
                         try
                         {
                             // A token that does not parse is skipped and adds no point.
-                            newtick = Convert.ToInt32(items);   //转换数值
+                            y = Convert.ToInt32(s);   //转换数值
                         }
                         catch
                         {
                             continue;
                         }
 
-                        dot = new Point(oldtick, newtick);
-                        observableDATAX.AppendAsync(Dispatcher, dot);
+                        p = new Point(x, y);
+                        dataSource.AppendAsync(Dispatcher, p);
                     }
                 }
-                oldtick++;
+                x++;
             }
         }
 

@@ -73,23 +73,23 @@ namespace CalvoVel
              datax = ChartPlotter_Data.AddLineGraph(dataSource, Colors.Blue, 2, "电流 ");
 
             ChartPlotter_Data.Viewport.FitToView();
-            string wholeString = (TextBox_RxWindow).ToString();
-            string[] everyone = wholeString.Split();
+            string rx_text = TextBox_RxWindow.ToString();
+            string[] tokens = rx_text.Split();
             // x starts at -1 and rises for the skipped first token and for each plotted sample, so
             // x is the sample index. Empty tokens and tokens that fail to parse are dropped.
-            int x = -1, y = 0;int n = 0;Point p;
-            foreach (string e in everyone)
+            int x = -1, y = 0;int head_flag = 0;Point p;
+            foreach (string s in tokens)
             {
-                if(n == 0) //截取指令行
+                if(head_flag == 0) //截取指令行
                 {
-                    n = 1;                    
+                    head_flag = 1;                    
                 }else
                 {
-                    if (e != "" && e != "-")
+                    if (s != "" && s != "-")
                     {
                         try
                         {
-                            y = Convert.ToInt32(e);
+                            y = Convert.ToInt32(s);
                         }
                         catch
                         {

@@ -13,6 +13,7 @@ using System.Timers;
 using System.Windows.Media;
 using Microsoft.Win32;
 using Microsoft.Research.DynamicDataDisplay;
+using Microsoft.Research.DynamicDataDisplay.DataSources;
 
 namespace CalvoVel
 {
@@ -379,23 +380,23 @@ namespace CalvoVel
         //绘制曲线
         private void Plot_All_Point()
         {
-            Microsoft.Research.DynamicDataDisplay.DataSources.ObservableDataSource<System.Windows.Point> src_velo = new Microsoft.Research.DynamicDataDisplay.DataSources.ObservableDataSource<System.Windows.Point>();
+            ObservableDataSource<Point> dataSource = new ObservableDataSource<Point>();
             // The graph is kept in datax so "返回文本" can remove it; otherwise each plot would add
             // another line.
-            datax = ChartPlotter_Data.AddLineGraph(src_velo, Colors.Blue, 2, "速度 ");
+            datax = ChartPlotter_Data.AddLineGraph(dataSource, Colors.Blue, 2, "速度 ");
             ChartPlotter_Data.Viewport.FitToView();
 
             // TextBox.ToString() returns the type name, a colon and the text, so the first token
             // is not data; head_flag skips it.
-            string str = TextBox_RxWindow.ToString();
+            string rx_text = TextBox_RxWindow.ToString();
             // Split() with no arguments splits on any whitespace, so each number becomes one token
             // and runs of whitespace give empty strings.
-            string[] strarr = str.Split();
-            int i = -1;
-            int parent_cnt = 0;
-            System.Windows.Point datap;
+            string[] tokens = rx_text.Split();
+            int x = -1;
+            int y = 0;
+            Point p;
             int head_flag = 0;
-            foreach (string s in strarr)
+            foreach (string s in tokens)
             {
                 if (head_flag == 0)
                 {
@@ -407,13 +408,13 @@ namespace CalvoVel
                     try
                     {
                         // A token that does not convert is dropped.
-                        parent_cnt = System.Convert.ToInt32(s);
+                        y = Convert.ToInt32(s);
                     }
                     catch { continue; }
-                    // i advances only for plotted samples, so x is the sample index.
-                    i++;
-                    datap = new System.Windows.Point(i, parent_cnt);
-                    src_velo.AppendAsync(base.Dispatcher, datap);
+                    // x advances only for plotted samples, so x is the sample index.
+                    x++;
+                    p = new Point(x, y);
+                    dataSource.AppendAsync(Dispatcher, p);
                 }
             }
         }
