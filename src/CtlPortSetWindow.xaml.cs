@@ -146,11 +146,11 @@ namespace CalvoVel
                         // Bytes 2 to 5 carry the raw IEEE-754 bits of the scaling factor, most
                         // significant byte first. For example, 3F 80 00 00 builds 0x3F800000,
                         // which is reinterpreted as 1.0.
-                        int raw_ctl = (buf_rx[2] << 24) | (buf_rx[3] << 16) | (buf_rx[4] << 8) | (buf_rx[5]);
+                        int Scaling_int = (buf_rx[2] << 24) | (buf_rx[3] << 16) | (buf_rx[4] << 8) | (buf_rx[5]);
                         // GetBytes/ToSingle only reinterpret the bits and do not convert the
                         // number. Both calls use the host's byte order, so the two cancel out.
-                        Single Ctl = BitConverter.ToSingle(BitConverter.GetBytes(raw_ctl), 0);
-                        TextBox_CLK_DIR_Scaling.Text = (Ctl).ToString();
+                        Single Scaling_float = BitConverter.ToSingle(BitConverter.GetBytes(Scaling_int), 0);
+                        TextBox_CLK_DIR_Scaling.Text = Scaling_float.ToString();
                         TextBox_CLK_DIR_Scaling.Foreground = Brushes.Black;
                         // Byte 6 is the PWM limit as one unsigned byte. Bytes 7 and 8 are the
                         // current limit, big-endian: 06 40 gives 0x0640 = 1600.
@@ -183,9 +183,9 @@ namespace CalvoVel
                     {
 
 
-                        int raw_ctl = (buf_rx[2] << 24) | (buf_rx[3] << 16) | (buf_rx[4] << 8) | (buf_rx[5]);
-                        Single Ctl = BitConverter.ToSingle(BitConverter.GetBytes(raw_ctl), 0);
-                        TextBox_Master_Encoder_Scaling.Text = (Ctl).ToString();
+                        int Scaling_int = (buf_rx[2] << 24) | (buf_rx[3] << 16) | (buf_rx[4] << 8) | (buf_rx[5]);
+                        Single Scaling_float = BitConverter.ToSingle(BitConverter.GetBytes(Scaling_int), 0);
+                        TextBox_Master_Encoder_Scaling.Text = Scaling_float.ToString();
                         TextBox_Master_Encoder_Scaling.Foreground = Brushes.Black;
                         TextBox_Master_Encoder_PWM_Limit.Text = buf_rx[6].ToString();
                         TextBox_Master_Encoder_Current_Limit.Text = ((buf_rx[7] << 8) | (buf_rx[8])).ToString();
@@ -229,9 +229,9 @@ namespace CalvoVel
                     {
 
 
-                        int raw_ctl = (buf_rx[2] << 24) | (buf_rx[3] << 16) | (buf_rx[4] << 8) | (buf_rx[5]);
-                        Single Ctl = BitConverter.ToSingle(BitConverter.GetBytes(raw_ctl), 0);
-                        TextBox_PWM_Input_Scaling.Text = (Ctl).ToString();
+                        int Scaling_int = (buf_rx[2] << 24) | (buf_rx[3] << 16) | (buf_rx[4] << 8) | (buf_rx[5]);
+                        Single Scaling_float = BitConverter.ToSingle(BitConverter.GetBytes(Scaling_int), 0);
+                        TextBox_PWM_Input_Scaling.Text = Scaling_float.ToString();
                         TextBox_PWM_Input_Scaling.Foreground = Brushes.Black;
                         TextBox_PWM_Input_PWM_Limit.Text = buf_rx[6].ToString();
                         TextBox_PWM_Input_Current_Limit.Text = ((buf_rx[7] << 8) | (buf_rx[8])).ToString();
@@ -282,9 +282,9 @@ namespace CalvoVel
                     {
 
 
-                        int raw_ctl = (buf_rx[2] << 24) | (buf_rx[3] << 16) | (buf_rx[4] << 8) | (buf_rx[5]);
-                        Single Ctl = BitConverter.ToSingle(BitConverter.GetBytes(raw_ctl), 0);
-                        TextBox_Dbus_Input_Scaling.Text = (Ctl).ToString();
+                        int Scaling_int = (buf_rx[2] << 24) | (buf_rx[3] << 16) | (buf_rx[4] << 8) | (buf_rx[5]);
+                        Single Scaling_float = BitConverter.ToSingle(BitConverter.GetBytes(Scaling_int), 0);
+                        TextBox_Dbus_Input_Scaling.Text = Scaling_float.ToString();
                         TextBox_Dbus_Input_Scaling.Foreground = Brushes.Black;
                         TextBox_Dbus_Input_PWM_Limit.Text = buf_rx[6].ToString();
                         TextBox_Dbus_Input_Current_Limit.Text = ((buf_rx[7] << 8) | (buf_rx[8])).ToString();
@@ -599,42 +599,42 @@ namespace CalvoVel
             buf_tx[1] = 0x6c;//数据指令
 
 
-            Int32 temp;
-            Single control;
-            try { control = Single.Parse(TextBox_CLK_DIR_Scaling.Text); }
+            Int32 Scaling_int;
+            Single Scaling_float;
+            try { Scaling_float = Single.Parse(TextBox_CLK_DIR_Scaling.Text); }
             catch
             { System.Windows.MessageBox.Show("上述输入的数值不合法！请重新输入。", "警告"); return; }
             // Reinterprets the float's bits as an int so they can be split into bytes. For
             // example, 1.0 gives 0x3F800000, which is sent as 3F 80 00 00.
-            temp = BitConverter.ToInt32(BitConverter.GetBytes(control), 0);
+            Scaling_int = BitConverter.ToInt32(BitConverter.GetBytes(Scaling_float), 0);
 
 
             // Most significant byte first, the same order process_comm_receive rebuilds with
             // shifts of 24, 16, 8 and 0.
-            buf_tx[2] = Convert.ToByte((temp >> 24) & 0xff);//data1
-            buf_tx[3] = Convert.ToByte((temp >> 16) & 0xff);//data2
-            buf_tx[4] = Convert.ToByte((temp >> 8) & 0xff);//data3
-            buf_tx[5] = Convert.ToByte((temp >> 0) & 0xff);//data4
+            buf_tx[2] = Convert.ToByte((Scaling_int >> 24) & 0xff);//data1
+            buf_tx[3] = Convert.ToByte((Scaling_int >> 16) & 0xff);//data2
+            buf_tx[4] = Convert.ToByte((Scaling_int >> 8) & 0xff);//data3
+            buf_tx[5] = Convert.ToByte((Scaling_int >> 0) & 0xff);//data4
 
-            int temp1;
-            try { temp1 = Int32.Parse(TextBox_CLK_DIR_PWM_Limit.Text); }
+            int PWM_int;
+            try { PWM_int = Int32.Parse(TextBox_CLK_DIR_PWM_Limit.Text); }
             catch
             {
                 System.Windows.MessageBox.Show("上述输入的数值不合法！请重新输入。", "警告"); return;
             }
             // Masking with 0xff keeps Convert.ToByte in range. The TextChanged handler already
             // clamps this field to 0..100.
-            buf_tx[6] = Convert.ToByte(temp1 & 0xff);//data5
-            int temp2;
-            try { temp2 = Int32.Parse(TextBox_CLK_DIR_Current_Limit.Text); }
+            buf_tx[6] = Convert.ToByte(PWM_int & 0xff);//data5
+            int Current_int;
+            try { Current_int = Int32.Parse(TextBox_CLK_DIR_Current_Limit.Text); }
             catch
             {
                 System.Windows.MessageBox.Show("上述输入的数值不合法！请重新输入。", "警告"); return;
             }
             // The current limit is sent big-endian in two bytes. For example, 1600 = 0x0640 gives
             // 06 then 40. The field is clamped to 0..1600, which fits in 16 bits.
-            buf_tx[7] = Convert.ToByte((temp2 >> 8) & 0xff);//data6
-            buf_tx[8] = Convert.ToByte((temp2 >> 0) & 0xff);//data7
+            buf_tx[7] = Convert.ToByte((Current_int >> 8) & 0xff);//data6
+            buf_tx[8] = Convert.ToByte((Current_int >> 0) & 0xff);//data7
 
             // With neither sub-mode checked, 0x02 is sent. The receive side rejects that value if
             // it is read back.
@@ -675,34 +675,34 @@ namespace CalvoVel
             buf_tx[1] = 0x6d;//数据指令
 
 
-            Int32 temp;
-            Single control;
-            try { control = Single.Parse(TextBox_Master_Encoder_Scaling.Text); }
+            Int32 Scaling_int;
+            Single Scaling_float;
+            try { Scaling_float = Single.Parse(TextBox_Master_Encoder_Scaling.Text); }
             catch
             { System.Windows.MessageBox.Show("上述输入的数值不合法！请重新输入。", "警告"); return; }
-            temp = BitConverter.ToInt32(BitConverter.GetBytes(control), 0);
+            Scaling_int = BitConverter.ToInt32(BitConverter.GetBytes(Scaling_float), 0);
 
 
-            buf_tx[2] = Convert.ToByte((temp >> 24) & 0xff);//data1
-            buf_tx[3] = Convert.ToByte((temp >> 16) & 0xff);//data2
-            buf_tx[4] = Convert.ToByte((temp >> 8) & 0xff);//data3
-            buf_tx[5] = Convert.ToByte((temp >> 0) & 0xff);//data4
+            buf_tx[2] = Convert.ToByte((Scaling_int >> 24) & 0xff);//data1
+            buf_tx[3] = Convert.ToByte((Scaling_int >> 16) & 0xff);//data2
+            buf_tx[4] = Convert.ToByte((Scaling_int >> 8) & 0xff);//data3
+            buf_tx[5] = Convert.ToByte((Scaling_int >> 0) & 0xff);//data4
 
-            int temp1;
-            try { temp1 = Int32.Parse(TextBox_Master_Encoder_PWM_Limit.Text); }
+            int PWM_int;
+            try { PWM_int = Int32.Parse(TextBox_Master_Encoder_PWM_Limit.Text); }
             catch
             {
                 System.Windows.MessageBox.Show("上述输入的数值不合法！请重新输入。", "警告"); return;
             }
-            buf_tx[6] = Convert.ToByte(temp1 & 0xff);//data5
-            int temp2;
-            try { temp2 = Int32.Parse(TextBox_Master_Encoder_Current_Limit.Text); }
+            buf_tx[6] = Convert.ToByte(PWM_int & 0xff);//data5
+            int Current_int;
+            try { Current_int = Int32.Parse(TextBox_Master_Encoder_Current_Limit.Text); }
             catch
             {
                 System.Windows.MessageBox.Show("上述输入的数值不合法！请重新输入。", "警告"); return;
             }
-            buf_tx[7] = Convert.ToByte((temp2 >> 8) & 0xff);//data6
-            buf_tx[8] = Convert.ToByte((temp2 >> 0) & 0xff);//data7
+            buf_tx[7] = Convert.ToByte((Current_int >> 8) & 0xff);//data6
+            buf_tx[8] = Convert.ToByte((Current_int >> 0) & 0xff);//data7
 
             // The button is enabled only once a sub-mode is checked, so byte 9 is always set here.
             if (RadioButton_Master_Encoder_PWM.IsChecked == true)
@@ -748,34 +748,34 @@ namespace CalvoVel
             buf_tx[1] = 0x6e;//数据指令
 
 
-            Int32 temp;
-            Single control;
-            try { control = Single.Parse(TextBox_PWM_Input_Scaling.Text); }
+            Int32 Scaling_int;
+            Single Scaling_float;
+            try { Scaling_float = Single.Parse(TextBox_PWM_Input_Scaling.Text); }
             catch
             { System.Windows.MessageBox.Show("上述输入的数值不合法！请重新输入。", "警告"); return; }
-            temp = BitConverter.ToInt32(BitConverter.GetBytes(control), 0);
+            Scaling_int = BitConverter.ToInt32(BitConverter.GetBytes(Scaling_float), 0);
 
 
-            buf_tx[2] = Convert.ToByte((temp >> 24) & 0xff);//data1
-            buf_tx[3] = Convert.ToByte((temp >> 16) & 0xff);//data2
-            buf_tx[4] = Convert.ToByte((temp >> 8) & 0xff);//data3
-            buf_tx[5] = Convert.ToByte((temp >> 0) & 0xff);//data4
+            buf_tx[2] = Convert.ToByte((Scaling_int >> 24) & 0xff);//data1
+            buf_tx[3] = Convert.ToByte((Scaling_int >> 16) & 0xff);//data2
+            buf_tx[4] = Convert.ToByte((Scaling_int >> 8) & 0xff);//data3
+            buf_tx[5] = Convert.ToByte((Scaling_int >> 0) & 0xff);//data4
 
-            int temp1;
-            try { temp1 = Int32.Parse(TextBox_PWM_Input_PWM_Limit.Text); }
+            int PWM_int;
+            try { PWM_int = Int32.Parse(TextBox_PWM_Input_PWM_Limit.Text); }
             catch
             {
                 System.Windows.MessageBox.Show("上述输入的数值不合法！请重新输入。", "警告"); return;
             }
-            buf_tx[6] = Convert.ToByte(temp1 & 0xff);//data5
-            int temp2;
-            try { temp2 = Int32.Parse(TextBox_PWM_Input_Current_Limit.Text); }
+            buf_tx[6] = Convert.ToByte(PWM_int & 0xff);//data5
+            int Current_int;
+            try { Current_int = Int32.Parse(TextBox_PWM_Input_Current_Limit.Text); }
             catch
             {
                 System.Windows.MessageBox.Show("上述输入的数值不合法！请重新输入。", "警告"); return;
             }
-            buf_tx[7] = Convert.ToByte((temp2 >> 8) & 0xff);//data6
-            buf_tx[8] = Convert.ToByte((temp2 >> 0) & 0xff);//data7
+            buf_tx[7] = Convert.ToByte((Current_int >> 8) & 0xff);//data6
+            buf_tx[8] = Convert.ToByte((Current_int >> 0) & 0xff);//data7
 
             // Byte 9 is cleared first, so the two OR steps below combine only the current choices.
             buf_tx[9] = 0x00;
@@ -826,34 +826,34 @@ namespace CalvoVel
             buf_tx[1] = 0x6f;//数据指令
 
 
-            Int32 temp;
-            Single control;
-            try { control = Single.Parse(TextBox_Dbus_Input_Scaling.Text); }
+            Int32 Scaling_int;
+            Single Scaling_float;
+            try { Scaling_float = Single.Parse(TextBox_Dbus_Input_Scaling.Text); }
             catch
             { System.Windows.MessageBox.Show("上述输入的数值不合法！请重新输入。", "警告"); return; }
-            temp = BitConverter.ToInt32(BitConverter.GetBytes(control), 0);
+            Scaling_int = BitConverter.ToInt32(BitConverter.GetBytes(Scaling_float), 0);
 
 
-            buf_tx[2] = Convert.ToByte((temp >> 24) & 0xff);//data1
-            buf_tx[3] = Convert.ToByte((temp >> 16) & 0xff);//data2
-            buf_tx[4] = Convert.ToByte((temp >> 8) & 0xff);//data3
-            buf_tx[5] = Convert.ToByte((temp >> 0) & 0xff);//data4
+            buf_tx[2] = Convert.ToByte((Scaling_int >> 24) & 0xff);//data1
+            buf_tx[3] = Convert.ToByte((Scaling_int >> 16) & 0xff);//data2
+            buf_tx[4] = Convert.ToByte((Scaling_int >> 8) & 0xff);//data3
+            buf_tx[5] = Convert.ToByte((Scaling_int >> 0) & 0xff);//data4
 
-            int temp1;
-            try { temp1 = Int32.Parse(TextBox_Dbus_Input_PWM_Limit.Text); }
+            int PWM_int;
+            try { PWM_int = Int32.Parse(TextBox_Dbus_Input_PWM_Limit.Text); }
             catch
             {
                 System.Windows.MessageBox.Show("上述输入的数值不合法！请重新输入。", "警告"); return;
             }
-            buf_tx[6] = Convert.ToByte(temp1 & 0xff);//data5
-            int temp2;
-            try { temp2 = Int32.Parse(TextBox_Dbus_Input_Current_Limit.Text); }
+            buf_tx[6] = Convert.ToByte(PWM_int & 0xff);//data5
+            int Current_int;
+            try { Current_int = Int32.Parse(TextBox_Dbus_Input_Current_Limit.Text); }
             catch
             {
                 System.Windows.MessageBox.Show("上述输入的数值不合法！请重新输入。", "警告"); return;
             }
-            buf_tx[7] = Convert.ToByte((temp2 >> 8) & 0xff);//data6
-            buf_tx[8] = Convert.ToByte((temp2 >> 0) & 0xff);//data7
+            buf_tx[7] = Convert.ToByte((Current_int >> 8) & 0xff);//data6
+            buf_tx[8] = Convert.ToByte((Current_int >> 0) & 0xff);//data7
 
             // Cleared first so the three bit fields can be ORed in. Options that OR in 0 leave
             // their field at its zero value.
@@ -1154,7 +1154,7 @@ namespace CalvoVel
         /// </summary>
         private void TextBox_CLK_DIR_Scaling_TextChanged(object sender, TextChangedEventArgs e)
         {
-            float temp = 0;
+            float Scaling_int = 0;
             // The flag only goes from 0 to 1 and is never reset, so it skips exactly one event per
             // field.
             if (CLK_DIR_Scaling_first_in_flag == 0)
@@ -1164,7 +1164,7 @@ namespace CalvoVel
                 try
                 {
                     TextBox_CLK_DIR_Scaling.Foreground = Brushes.Red;
-                    temp = Single.Parse(TextBox_CLK_DIR_Scaling.Text);
+                    Scaling_int = Single.Parse(TextBox_CLK_DIR_Scaling.Text);
                 }
                 catch
                 {
@@ -1190,7 +1190,7 @@ namespace CalvoVel
         /// </summary>
         private void TextBox_CLK_DIR_PWM_Limit_TextChanged(object sender, TextChangedEventArgs e)
         {
-            int temp = 0;
+            int Scaling_int = 0;
             if (CLK_DIR_PWM_Limit_first_in_flag == 0)
                 CLK_DIR_PWM_Limit_first_in_flag = 1;
             else
@@ -1198,17 +1198,17 @@ namespace CalvoVel
                 try
                 {
                     TextBox_CLK_DIR_PWM_Limit.Foreground = Brushes.Red;
-                    temp = Int32.Parse(TextBox_CLK_DIR_PWM_Limit.Text);
-                    if (!(temp < 100))
+                    Scaling_int = Int32.Parse(TextBox_CLK_DIR_PWM_Limit.Text);
+                    if (!(Scaling_int < 100))
                     {
-                        temp = 100;
+                        Scaling_int = 100;
                         // Writing the clamped text re-enters this handler, which parses a value
                         // that is already in range.
                         TextBox_CLK_DIR_PWM_Limit.Text = "100";
                     }
-                    if (!(temp > 0))
+                    if (!(Scaling_int > 0))
                     {
-                        temp = 0;
+                        Scaling_int = 0;
                         TextBox_CLK_DIR_PWM_Limit.Text = "0";
                     }
                 }
@@ -1233,7 +1233,7 @@ namespace CalvoVel
         /// </summary>
         private void TextBox_CLK_DIR_Current_Limit_TextChanged(object sender, TextChangedEventArgs e)
         {
-            int temp = 0;
+            int Scaling_int = 0;
             if (CLK_DIR_Current_Limit_first_in_flag == 0)
                 CLK_DIR_Current_Limit_first_in_flag = 1;
             else
@@ -1241,15 +1241,15 @@ namespace CalvoVel
                 try
                 {
                     TextBox_CLK_DIR_Current_Limit.Foreground = Brushes.Red;
-                    temp = Int32.Parse(TextBox_CLK_DIR_Current_Limit.Text);
-                    if (!(temp < 1600))
+                    Scaling_int = Int32.Parse(TextBox_CLK_DIR_Current_Limit.Text);
+                    if (!(Scaling_int < 1600))
                     {
-                        temp = 1600;
+                        Scaling_int = 1600;
                         TextBox_CLK_DIR_Current_Limit.Text = "1600";
                     }
-                    if (!(temp > 0))
+                    if (!(Scaling_int > 0))
                     {
-                        temp = 0;
+                        Scaling_int = 0;
                         TextBox_CLK_DIR_Current_Limit.Text = "0";
                     }
                 }
@@ -1271,7 +1271,7 @@ namespace CalvoVel
         /// </summary>
         private void TextBox_Master_Encoder_Scaling_TextChanged(object sender, TextChangedEventArgs e)
         {
-            float temp = 0;
+            float Scaling_int = 0;
             if (Master_Encoder_Scaling_first_in_flag == 0)
                 Master_Encoder_Scaling_first_in_flag = 1;
             else
@@ -1279,7 +1279,7 @@ namespace CalvoVel
                 try
                 {
                     TextBox_Master_Encoder_Scaling.Foreground = Brushes.Red;
-                    temp = Single.Parse(TextBox_Master_Encoder_Scaling.Text);
+                    Scaling_int = Single.Parse(TextBox_Master_Encoder_Scaling.Text);
                 }
                 catch
                 {
@@ -1298,7 +1298,7 @@ namespace CalvoVel
         /// </summary>
         private void TextBox_Master_Encoder_PWM_Limit_TextChanged(object sender, TextChangedEventArgs e)
         {
-            int temp = 0;
+            int Scaling_int = 0;
             if (Master_Encoder_PWM_Limit_first_in_flag == 0)
                 Master_Encoder_PWM_Limit_first_in_flag = 1;
             else
@@ -1306,15 +1306,15 @@ namespace CalvoVel
                 try
                 {
                     TextBox_Master_Encoder_PWM_Limit.Foreground = Brushes.Red;
-                    temp = Int32.Parse(TextBox_Master_Encoder_PWM_Limit.Text);
-                    if (!(temp < 100))
+                    Scaling_int = Int32.Parse(TextBox_Master_Encoder_PWM_Limit.Text);
+                    if (!(Scaling_int < 100))
                     {
-                        temp = 100;
+                        Scaling_int = 100;
                         TextBox_Master_Encoder_PWM_Limit.Text = "100";
                     }
-                    if (!(temp > 0))
+                    if (!(Scaling_int > 0))
                     {
-                        temp = 0;
+                        Scaling_int = 0;
                         TextBox_Master_Encoder_PWM_Limit.Text = "0";
                     }
                 }
@@ -1335,7 +1335,7 @@ namespace CalvoVel
         /// </summary>
         private void TextBox_Master_Encoder_Current_Limit_TextChanged(object sender, TextChangedEventArgs e)
         {
-            int temp = 0;
+            int Scaling_int = 0;
             if (Master_Encoder_Current_Limit_first_in_flag == 0)
                 Master_Encoder_Current_Limit_first_in_flag = 1;
             else
@@ -1343,15 +1343,15 @@ namespace CalvoVel
                 try
                 {
                     TextBox_Master_Encoder_Current_Limit.Foreground = Brushes.Red;
-                    temp = Int32.Parse(TextBox_Master_Encoder_Current_Limit.Text);
-                    if (!(temp < 1600))
+                    Scaling_int = Int32.Parse(TextBox_Master_Encoder_Current_Limit.Text);
+                    if (!(Scaling_int < 1600))
                     {
-                        temp = 1600;
+                        Scaling_int = 1600;
                         TextBox_Master_Encoder_Current_Limit.Text = "1600";
                     }
-                    if (!(temp > 0))
+                    if (!(Scaling_int > 0))
                     {
-                        temp = 0;
+                        Scaling_int = 0;
                         TextBox_Master_Encoder_Current_Limit.Text = "0";
                     }
                 }
@@ -1369,7 +1369,7 @@ namespace CalvoVel
 
         private void TextBox_PWM_Input_Scaling_TextChanged(object sender, TextChangedEventArgs e)
         {
-            float temp = 0;
+            float Scaling_int = 0;
             if (PWM_Input_Scaling_first_in_flag == 0)
                 PWM_Input_Scaling_first_in_flag = 1;
             else
@@ -1377,7 +1377,7 @@ namespace CalvoVel
                 try
                 {
                     TextBox_PWM_Input_Scaling.Foreground = Brushes.Red;
-                    temp = Single.Parse(TextBox_PWM_Input_Scaling.Text);
+                    Scaling_int = Single.Parse(TextBox_PWM_Input_Scaling.Text);
                 }
                 catch
                 {
@@ -1396,7 +1396,7 @@ namespace CalvoVel
         /// </summary>
         private void TextBox_PWM_Input_PWM_Limit_TextChanged(object sender, TextChangedEventArgs e)
         {
-            int temp = 0;
+            int Scaling_int = 0;
             if (PWM_Input_PWM_Limit_first_in_flag == 0)
                 PWM_Input_PWM_Limit_first_in_flag = 1;
             else
@@ -1404,15 +1404,15 @@ namespace CalvoVel
                 try
                 {
                     TextBox_PWM_Input_PWM_Limit.Foreground = Brushes.Red;
-                    temp = Int32.Parse(TextBox_PWM_Input_PWM_Limit.Text);
-                    if (!(temp < 100))
+                    Scaling_int = Int32.Parse(TextBox_PWM_Input_PWM_Limit.Text);
+                    if (!(Scaling_int < 100))
                     {
-                        temp = 100;
+                        Scaling_int = 100;
                         TextBox_PWM_Input_PWM_Limit.Text = "100";
                     }
-                    if (!(temp > 0))
+                    if (!(Scaling_int > 0))
                     {
-                        temp = 0;
+                        Scaling_int = 0;
                         TextBox_PWM_Input_PWM_Limit.Text = "0";
                     }
                 }
@@ -1433,7 +1433,7 @@ namespace CalvoVel
         /// </summary>
         private void TextBox_PWM_Input_Current_Limit_TextChanged(object sender, TextChangedEventArgs e)
         {
-            int temp = 0;
+            int Scaling_int = 0;
             if (PWM_Input_Current_Limit_first_in_flag == 0)
                 PWM_Input_Current_Limit_first_in_flag = 1;
             else
@@ -1441,15 +1441,15 @@ namespace CalvoVel
                 try
                 {
                     TextBox_PWM_Input_Current_Limit.Foreground = Brushes.Red;
-                    temp = Int32.Parse(TextBox_PWM_Input_Current_Limit.Text);
-                    if (!(temp < 1600))
+                    Scaling_int = Int32.Parse(TextBox_PWM_Input_Current_Limit.Text);
+                    if (!(Scaling_int < 1600))
                     {
-                        temp = 1600;
+                        Scaling_int = 1600;
                         TextBox_PWM_Input_Current_Limit.Text = "1600";
                     }
-                    if (!(temp > 0))
+                    if (!(Scaling_int > 0))
                     {
-                        temp = 0;
+                        Scaling_int = 0;
                         TextBox_PWM_Input_Current_Limit.Text = "0";
                     }
                 }
@@ -1467,7 +1467,7 @@ namespace CalvoVel
 
         private void TextBox_Dbus_Input_Scaling_TextChanged(object sender, TextChangedEventArgs e)
         {
-            float temp = 0;
+            float Scaling_int = 0;
             if (Dbus_Input_Scaling_first_in_flag == 0)
                 Dbus_Input_Scaling_first_in_flag = 1;
             else
@@ -1475,7 +1475,7 @@ namespace CalvoVel
                 try
                 {
                     TextBox_Dbus_Input_Scaling.Foreground = Brushes.Red;
-                    temp = Single.Parse(TextBox_Dbus_Input_Scaling.Text);
+                    Scaling_int = Single.Parse(TextBox_Dbus_Input_Scaling.Text);
                 }
                 catch
                 {
@@ -1494,7 +1494,7 @@ namespace CalvoVel
         /// </summary>
         private void TextBox_Dbus_Input_PWM_Limit_TextChanged(object sender, TextChangedEventArgs e)
         {
-            int temp = 0;
+            int Scaling_int = 0;
             if (Dbus_Input_PWM_Limit_first_in_flag == 0)
                 Dbus_Input_PWM_Limit_first_in_flag = 1;
             else
@@ -1502,15 +1502,15 @@ namespace CalvoVel
                 try
                 {
                     TextBox_Dbus_Input_PWM_Limit.Foreground = Brushes.Red;
-                    temp = Int32.Parse(TextBox_Dbus_Input_PWM_Limit.Text);
-                    if (!(temp < 100))
+                    Scaling_int = Int32.Parse(TextBox_Dbus_Input_PWM_Limit.Text);
+                    if (!(Scaling_int < 100))
                     {
-                        temp = 100;
+                        Scaling_int = 100;
                         TextBox_Dbus_Input_PWM_Limit.Text = "100";
                     }
-                    if (!(temp > 0))
+                    if (!(Scaling_int > 0))
                     {
-                        temp = 0;
+                        Scaling_int = 0;
                         TextBox_Dbus_Input_PWM_Limit.Text = "0";
                     }
                 }
@@ -1531,7 +1531,7 @@ namespace CalvoVel
         /// </summary>
         private void TextBox_Dbus_Input_Current_Limit_TextChanged(object sender, TextChangedEventArgs e)
         {
-            int temp = 0;
+            int Scaling_int = 0;
             if (Dbus_Input_Current_Limit_first_in_flag == 0)
                 Dbus_Input_Current_Limit_first_in_flag = 1;
             else
@@ -1539,15 +1539,15 @@ namespace CalvoVel
                 try
                 {
                     TextBox_Dbus_Input_Current_Limit.Foreground = Brushes.Red;
-                    temp = Int32.Parse(TextBox_Dbus_Input_Current_Limit.Text);
-                    if (!(temp < 1600))
+                    Scaling_int = Int32.Parse(TextBox_Dbus_Input_Current_Limit.Text);
+                    if (!(Scaling_int < 1600))
                     {
-                        temp = 1600;
+                        Scaling_int = 1600;
                         TextBox_Dbus_Input_Current_Limit.Text = "1600";
                     }
-                    if (!(temp > 0))
+                    if (!(Scaling_int > 0))
                     {
-                        temp = 0;
+                        Scaling_int = 0;
                         TextBox_Dbus_Input_Current_Limit.Text = "0";
                     }
                 }
