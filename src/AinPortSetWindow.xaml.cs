@@ -57,13 +57,13 @@ namespace CalvoVel
         /// </summary>
         public void process_comm_receive()
         {
-            int num;
+            int n;
             // The count is sampled before reading, so bytes that arrive in between stay for the
             // next call.
-            num = com1.BytesToRead;
+            n = com1.BytesToRead;
             try
             {
-                rx_cnt += com1.Read(buf_rx, rx_cnt, Math.Min(num, 10 - rx_cnt));
+                rx_cnt += com1.Read(buf_rx, rx_cnt, Math.Min(n, 10 - rx_cnt));
             }
             catch
             {

@@ -41,13 +41,13 @@ namespace CalvoVel
         //----------------------------------------------------------------------------
         public void process_comm_receive()
         {
-            int num_temp;
-            num_temp = com1.BytesToRead;
+            int n;
+            n = com1.BytesToRead;
 
             try
             {
                 // Bytes are appended at rx_cnt until a full 10-byte frame has been collected.
-                rx_cnt += com1.Read(buf_rx, rx_cnt, Math.Min(num_temp, 10 - rx_cnt));
+                rx_cnt += com1.Read(buf_rx, rx_cnt, Math.Min(n, 10 - rx_cnt));
             }
             catch
             {

@@ -41,14 +41,14 @@ namespace CalvoVel
         //----------------------------------------------------------------------------
         public void process_comm_receive()
         {
-            int num_temp;
+            int n;
             // Every byte available now is appended at rx_cnt, so a 10-byte reply split over
             // several events builds up in buf_rx.
-            num_temp = com1.BytesToRead;
+            n = com1.BytesToRead;
 
             try
             {
-                rx_cnt += com1.Read(buf_rx, rx_cnt, Math.Min(num_temp, 10 - rx_cnt));
+                rx_cnt += com1.Read(buf_rx, rx_cnt, Math.Min(n, 10 - rx_cnt));
             }
             catch
             {

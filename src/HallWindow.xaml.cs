@@ -58,11 +58,11 @@ namespace CalvoVel
         public delegate void delegate1();//用于跨线程访问
         public void process_comm_receive()
         {
-            int b;
-            b = com1.BytesToRead;
+            int n;
+            n = com1.BytesToRead;
             try
             {
-                rx_cnt += com1.Read(buf_rx, rx_cnt, Math.Min(b, 10 - rx_cnt));
+                rx_cnt += com1.Read(buf_rx, rx_cnt, Math.Min(n, 10 - rx_cnt));
             }
             catch
             {
@@ -174,7 +174,7 @@ namespace CalvoVel
                 if (!(seq == 1 || seq == 2 || seq == 3 || seq == 4 || seq == 5 || seq == 6))//序号范围内，不执行下列语句，范围外则防止用户误输到范围外
                 {
                     seq = 1;
-                    TextBox_Hall_Sequence.Text = 1.ToString();
+                    TextBox_Hall_Sequence.Text = "1";
                     TextBox_Hall_Sequence.Select(TextBox_Hall_Sequence.Text.Length, 0);
                 }
             }

@@ -41,11 +41,11 @@ namespace CalvoVel
             short SampleSpeed = 0;
             int SamplePosition = 0;
 
-            int b;
-            b = com1.BytesToRead;
+            int n;
+            n = com1.BytesToRead;
             try
             {
-                rx_cnt += com1.Read(buf_rx, rx_cnt, Math.Min(b, 10 - rx_cnt));
+                rx_cnt += com1.Read(buf_rx, rx_cnt, Math.Min(n, 10 - rx_cnt));
             }
             catch
             {

@@ -37,10 +37,10 @@ namespace CalvoVel
 
         public void process_comm_receive()
         {
-            int num_temp = com1.BytesToRead;
+            int n = com1.BytesToRead;
             try
             {
-                rx_cnt += com1.Read(buf_rx, rx_cnt, Math.Min(num_temp, 10 - rx_cnt));
+                rx_cnt += com1.Read(buf_rx, rx_cnt, Math.Min(n, 10 - rx_cnt));
             }
             catch
             {

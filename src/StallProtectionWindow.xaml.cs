@@ -93,13 +93,13 @@ namespace CalvoVel
                     RadioButton_Open_Function.Content = "开启堵转保护功能";
 
                     // High byte first: for example, bytes 0x01, 0x2C give 1*256 + 44 = 300.
-                    int data1 = buf_rx[4] << 8 | buf_rx[5];
-                    int data2 = buf_rx[6] << 8 | buf_rx[7];
-                    int data3 = buf_rx[8] << 8 | buf_rx[9];
+                    int Set_Current_value = buf_rx[4] << 8 | buf_rx[5];
+                    int Set_Time_value = buf_rx[6] << 8 | buf_rx[7];
+                    int Rec_Time_value = buf_rx[8] << 8 | buf_rx[9];
 
-                    TextBox_Set_Current.Text = data1.ToString();
-                    TextBox_Set_Time.Text = data2.ToString();
-                    TextBox_Rec_Time.Text = data3.ToString();
+                    TextBox_Set_Current.Text = Set_Current_value.ToString();
+                    TextBox_Set_Time.Text = Set_Time_value.ToString();
+                    TextBox_Rec_Time.Text = Rec_Time_value.ToString();
 
                     // Black means the box matches the driver; the TextChanged handlers turn it red
                     // once it is edited.
