@@ -156,7 +156,7 @@ namespace CalvoVel
 
                     // Bytes 2–5 carry the raw bits of a 32-bit float, high byte first. For
                     // example, 3F 80 00 00 gives 0x3F800000, which reads back as 1.0.
-                    Scaling_int = ((((int)buf_rx[2] << 24) + ((int)buf_rx[3] << 16) + ((int)buf_rx[4] << 8) + (int)buf_rx[5]));
+                    Scaling_int = (buf_rx[2] << 24) + (buf_rx[3] << 16) + (buf_rx[4] << 8) + buf_rx[5];
                     // This reinterprets the integer's bits as a float rather than converting its
                     // value. Both conversions use the machine's byte order, so the two cancel out.
                     Scaling_float = BitConverter.ToSingle(BitConverter.GetBytes(Scaling_int), 0);
@@ -167,7 +167,7 @@ namespace CalvoVel
                     TextBox_PWM_Limit.Text = buf_rx[6].ToString();
                     // Bytes 7–8 hold the current limit, high byte first. For example, 07 D0 gives
                     // 7 × 256 + 208 = 2000.
-                    TextBox_Current_Limit.Text = (((int)buf_rx[7] << 8) + ((int)buf_rx[8])).ToString();
+                    TextBox_Current_Limit.Text = ((buf_rx[7] << 8) + buf_rx[8]).ToString();
                     TextBox_DeadVoltage.Text = buf_rx[9].ToString();
                     
                     // This must come after the Text assignments above. Each assignment fires

@@ -121,8 +121,8 @@ namespace CalvoVel
 
         private void Serial_Port_Send_Current_Position_Value(int current_value,int position_value)
         {
-            this.buf_tx[0] = (byte)0x55;//帧头
-            this.buf_tx[1] = (byte)0x51;
+            this.buf_tx[0] = 0x55;//帧头
+            this.buf_tx[1] = 0x51;
 
             // Frame layout: bytes 0-1 are the header 0x55 0x51, bytes 2-3 the current as a
             // big-endian 16-bit value, bytes 4-5 zero, bytes 6-9 the position as a big-endian
@@ -291,8 +291,8 @@ namespace CalvoVel
         {
             // On unload a 0x55 0x55 frame with the rest set to 0xFF is sent, and then the whole
             // process exits.
-            this.buf_tx[0] = (byte)0x55;//帧头
-            this.buf_tx[1] = (byte)0x55;
+            this.buf_tx[0] = 0x55;//帧头
+            this.buf_tx[1] = 0x55;
 
             this.buf_tx[2] = 0xff;
             this.buf_tx[3] = 0xff;
@@ -677,8 +677,8 @@ namespace CalvoVel
 
             delay_ms(100);
 
-            this.buf_tx[0] = (byte)0x55;//帧头
-            this.buf_tx[1] = (byte)0x55;
+            this.buf_tx[0] = 0x55;//帧头
+            this.buf_tx[1] = 0x55;
 
             this.buf_tx[2] = 0xff;
             this.buf_tx[3] = 0xff;
@@ -695,8 +695,8 @@ namespace CalvoVel
 
             p.Show();
 
-            this.buf_tx[0] = (byte)0x55;//帧头
-            this.buf_tx[1] = (byte)0x5a;
+            this.buf_tx[0] = 0x55;//帧头
+            this.buf_tx[1] = 0x5a;
 
             this.buf_tx[2] = 0xff;
             this.buf_tx[3] = 0xff;

@@ -138,18 +138,18 @@ namespace CalvoVel
         void Serial_Port_Send_Current_Velocity_Value(int current_value, int velocity_value)
         {
 
-            buf_tx[0] = ((byte)0x55);
-            buf_tx[1] = ((byte)0x52); //Can 回路 R
+            buf_tx[0] = 0x55;
+            buf_tx[1] = 0x52; //Can 回路 R
             // The & 0xFF mask keeps the argument in 0..255, so Convert.ToByte cannot throw for any
             // int, including negative ones.
-            buf_tx[2] = Convert.ToByte(((current_value >> 8) & 0xFF));
-            buf_tx[3] = Convert.ToByte((current_value & 0xFF));
-            buf_tx[4] = Convert.ToByte(((velocity_value >> 8) & 0xFF));
-            buf_tx[5] = Convert.ToByte((velocity_value & 0xFF));
-            buf_tx[6] = Convert.ToByte(0);
-            buf_tx[7] = Convert.ToByte(0);
-            buf_tx[8] = Convert.ToByte(0);
-            buf_tx[9] = Convert.ToByte(0);
+            buf_tx[2] = Convert.ToByte((current_value >> 8) & 0xFF);
+            buf_tx[3] = Convert.ToByte(current_value & 0xFF);
+            buf_tx[4] = Convert.ToByte((velocity_value >> 8) & 0xFF);
+            buf_tx[5] = Convert.ToByte(velocity_value & 0xFF);
+            buf_tx[6] = 0x00;
+            buf_tx[7] = 0x00;
+            buf_tx[8] = 0x00;
+            buf_tx[9] = 0x00;
 
             com1.Write(buf_tx, 0, 10);              // 串口发送 电流 速度
 
@@ -314,8 +314,8 @@ namespace CalvoVel
         private void Current_Velocity_Mode_Window_Unloaded(object sender, RoutedEventArgs e)
         {
             //0x55 0x55 0xFF 0xFF 0xFF 0xFF 0xFF 0xFF 0xFF 0xFF 停止
-            buf_tx[0] = ((byte)0x55);
-            buf_tx[1] = ((byte)0x55);   // 串口输入控制 T 其他字母 都是 Can
+            buf_tx[0] = 0x55;
+            buf_tx[1] = 0x55;   // 串口输入控制 T 其他字母 都是 Can
             buf_tx[2] = 0xFF;
             buf_tx[3] = 0xFF;
             buf_tx[4] = 0xFF;
@@ -745,8 +745,8 @@ namespace CalvoVel
             delay_ms(100);
 
             //0x55 0x55 0xFF 0xFF 0xFF 0xFF 0xFF 0xFF 0xFF 0xFF 停止
-            buf_tx[0] = ((byte)0x55);
-            buf_tx[1] = ((byte)0x55);   // 串口输入控制 T 其他字母 都是 Can
+            buf_tx[0] = 0x55;
+            buf_tx[1] = 0x55;   // 串口输入控制 T 其他字母 都是 Can
             buf_tx[2] = 0xFF;
             buf_tx[3] = 0xFF;
             buf_tx[4] = 0xFF;
@@ -765,8 +765,8 @@ namespace CalvoVel
 
             //0x55 0x5A 0xFF 0xFF 0xFF 0xFF 0xFF 0xFF 0xFF 0xFF 返回
 
-            buf_tx[0] = ((byte)0x55);
-            buf_tx[1] = ((byte)0x5A);   // 串口输入控制 T 其他字母 都是 Can
+            buf_tx[0] = 0x55;
+            buf_tx[1] = 0x5A;   // 串口输入控制 T 其他字母 都是 Can
             buf_tx[2] = 0xFF;
             buf_tx[3] = 0xFF;
             buf_tx[4] = 0xFF;

@@ -933,9 +933,9 @@ namespace CalvoVel
             IntPtr ptrHwnd = FindWindow(null, "提示");
             // A zero handle means that no such window exists, for example because the user already
             // closed it. In that case nothing is posted.
-            if (ptrHwnd != (IntPtr)0)
+            if (ptrHwnd != IntPtr.Zero)
             {
-                PostMessage(ptrHwnd, WM_CLOSE, (IntPtr)0, (IntPtr)0);
+                PostMessage(ptrHwnd, WM_CLOSE, IntPtr.Zero, IntPtr.Zero);
             }
         }
 
