@@ -441,8 +441,8 @@ namespace CalvoVel
             else
             {
                 //新建保存文件对话框
-                SaveFileDialog sLogFile = new SaveFileDialog();
-                sLogFile.Filter = "文本文档(.txt)|*.txt";
+                SaveFileDialog sfd = new SaveFileDialog();
+                sfd.Filter = "文本文档(.txt)|*.txt";
 
                 //如果接收区为空，则不弹出弹窗
                 if (TextBox_RxWindow.Text == string.Empty)
@@ -454,17 +454,17 @@ namespace CalvoVel
                 else
                 {
                     // 如果有值确认按键才能正常工作：在else语句内，取消则直接停止执行action
-                    if (sLogFile.ShowDialog() == true)
+                    if (sfd.ShowDialog() == true)
                     {
 
                         // The file is opened in append mode, so saving to an existing file adds to
                         // it instead of overwriting it.
                         try
                         {
-                            using (StreamWriter file = new StreamWriter(sLogFile.FileName, true))
+                            using (StreamWriter sw = new StreamWriter(sfd.FileName, true))
                             {
                                 // 写文件，用换行分隔即可
-                                file.WriteLine(TextBox_RxWindow.Text);
+                                sw.WriteLine(TextBox_RxWindow.Text);
                             }
                         }
                         catch

@@ -577,10 +577,10 @@ namespace CalvoVel
             {
 
                 //创建一个文件        
-                SaveFileDialog aDialog = new SaveFileDialog();
+                SaveFileDialog sfd = new SaveFileDialog();
 
                 //设置文件类型            
-                aDialog.Filter = "文本文档(.txt)|*.txt";
+                sfd.Filter = "文本文档(.txt)|*.txt";
 
                 if (TextBox_RxWindow.Text == string.Empty)
                 {
@@ -590,15 +590,15 @@ namespace CalvoVel
                 else
                 {
 
-                    if (aDialog.ShowDialog() == true)
+                    if (sfd.ShowDialog() == true)
                     {
                         // Opens in append mode, so choosing an existing file adds to its end
                         // instead of replacing it.
                         try
                         {
-                            using (StreamWriter writer = new StreamWriter(aDialog.FileName, true))
+                            using (StreamWriter sw = new StreamWriter(sfd.FileName, true))
                             {
-                                writer.WriteLine(TextBox_RxWindow.Text);
+                                sw.WriteLine(TextBox_RxWindow.Text);
                             }
                         }
                         catch
@@ -627,11 +627,11 @@ namespace CalvoVel
         /// </summary>
         private void StartKiller(int tim)  //启动程序自动弹出对话框关闭
         {
-            Timer newTimer = new Timer();
-            newTimer.Interval = tim;
+            Timer timer = new Timer();
+            timer.Interval = tim;
             // Each call creates a new timer; Timer_Tick stops it after the first tick.
-            newTimer.Elapsed += new ElapsedEventHandler(Timer_Tick);
-            newTimer.Start();
+            timer.Elapsed += new ElapsedEventHandler(Timer_Tick);
+            timer.Start();
         }
 
         private void Timer_Tick(object sender, EventArgs e)
@@ -707,11 +707,11 @@ namespace CalvoVel
         /// </summary>
         private void delay_ms(int tim)  //延时函数tim
         {
-            Timer newTimer = new Timer();
-            newTimer.Interval = tim;
-            newTimer.Elapsed += Timer_Tick_For_delay_ms;
+            Timer timer = new Timer();
+            timer.Interval = tim;
+            timer.Elapsed += Timer_Tick_For_delay_ms;
             delay_flag = 1;
-            newTimer.Start();
+            timer.Start();
             while (delay_flag == 1);
         }
         private void Timer_Tick_For_delay_ms(object sender, EventArgs e)

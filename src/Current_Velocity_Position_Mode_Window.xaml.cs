@@ -525,10 +525,10 @@ namespace CalvoVel
             // The timer has to start before MessageBox.Show, because Show blocks until the box
             // closes. After tim milliseconds the tick posts WM_CLOSE to the box titled "提示". Each
             // call makes its own timer, and that timer stops after its first tick.
-            Timer timer_1 = new Timer();
-            timer_1.Interval = tim;
-            timer_1.Elapsed += Timer_Tick;
-            timer_1.Start();
+            Timer timer = new Timer();
+            timer.Interval = tim;
+            timer.Elapsed += Timer_Tick;
+            timer.Start();
         }
 
         private void Timer_Tick(object sender, EventArgs e)
@@ -743,11 +743,11 @@ namespace CalvoVel
             // System.Timers.Timer raises Elapsed on a thread-pool thread. That thread clears
             // delay_flag while the calling thread spins below, so the caller is blocked for about
             // tim milliseconds.
-            Timer timer_1 = new Timer();
-            timer_1.Interval = tim;
-            timer_1.Elapsed += Timer_Tick_For_delay_ms;
+            Timer timer = new Timer();
+            timer.Interval = tim;
+            timer.Elapsed += Timer_Tick_For_delay_ms;
             delay_flag = 1;
-            timer_1.Start();
+            timer.Start();
 
             while (delay_flag == 1)
             { }

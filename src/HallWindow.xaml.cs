@@ -138,10 +138,10 @@ namespace CalvoVel
         public static extern int PostMessage(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
         private void StartKiller(int tim)
         {
-            System.Timers.Timer t = new System.Timers.Timer();
-            t.Interval = tim;
-            t.Elapsed += new System.Timers.ElapsedEventHandler(Timer_Tick);
-            t.Start();
+            System.Timers.Timer timer = new System.Timers.Timer();
+            timer.Interval = tim;
+            timer.Elapsed += new System.Timers.ElapsedEventHandler(Timer_Tick);
+            timer.Start();
         }
         private void Timer_Tick(object sender, EventArgs e)
         {

@@ -115,11 +115,11 @@ namespace CalvoVel
 
         private void delay_ms(int tim)
         {
-            System.Timers.Timer t = new System.Timers.Timer();
-            t.Interval = tim;
-            t.Elapsed += new System.Timers.ElapsedEventHandler(Timer_Tick);
+            System.Timers.Timer timer = new System.Timers.Timer();
+            timer.Interval = tim;
+            timer.Elapsed += new System.Timers.ElapsedEventHandler(Timer_Tick);
             delay_flag = 1;
-            t.Start();
+            timer.Start();
             while (delay_flag == 1) ;
         }
         private void Timer_Tick(object sender, EventArgs e)

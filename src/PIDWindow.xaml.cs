@@ -240,11 +240,11 @@ namespace CalvoVel
         /// </summary>
         void delay_ms(int tim)
         {
-            Timer timer_form = new Timer();
-            timer_form.Interval = tim;  //param为参数 代表毫秒数
-            timer_form.Elapsed += new ElapsedEventHandler(Timer_Tick_For_delay_ms); //这里记得<using System.Timers;>因为有两个Timer这里要特别声明使用的是Timers.Timer
+            Timer timer = new Timer();
+            timer.Interval = tim;  //param为参数 代表毫秒数
+            timer.Elapsed += new ElapsedEventHandler(Timer_Tick_For_delay_ms); //这里记得<using System.Timers;>因为有两个Timer这里要特别声明使用的是Timers.Timer
             delay_flag = 1;
-            timer_form.Start();
+            timer.Start();
             while (delay_flag == 1) ;
         }
 
@@ -913,10 +913,10 @@ namespace CalvoVel
         /// </summary>
         private void StartKiller(int tim)
         {
-            Timer timer_form = new Timer();
-            timer_form.Interval = tim;
-            timer_form.Elapsed += new ElapsedEventHandler(Timer_Tick);
-            timer_form.Start();
+            Timer timer = new Timer();
+            timer.Interval = tim;
+            timer.Elapsed += new ElapsedEventHandler(Timer_Tick);
+            timer.Start();
         }
 
         // 关闭
@@ -948,14 +948,14 @@ namespace CalvoVel
         /// </summary>
         private void TextBox_Current_P_TextChanged(object sender, TextChangedEventArgs e)
         {
-            float xb;
+            float value;
             try
             {
                 TextBox_Current_P.Foreground = Brushes.Red;
-                xb = float.Parse(TextBox_Current_P.Text);
-                if (xb < 0) //小于0，值赋0
+                value = float.Parse(TextBox_Current_P.Text);
+                if (value < 0) //小于0，值赋0
                 {
-                    xb = 0;
+                    value = 0;
                     TextBox_Current_P.Text = 0.ToString();
                     TextBox_Current_P.Select(TextBox_Current_P.Text.Length, 0);
                 }
@@ -974,14 +974,14 @@ namespace CalvoVel
 
         private void TextBox_Current_I_TextChanged(object sender, TextChangedEventArgs e)
         {
-            float xb;
+            float value;
             try
             {
                 TextBox_Current_I.Foreground = Brushes.Red;
-                xb = float.Parse(TextBox_Current_I.Text);
-                if (xb < 0) //小于0，值赋0
+                value = float.Parse(TextBox_Current_I.Text);
+                if (value < 0) //小于0，值赋0
                 {
-                    xb = 0;
+                    value = 0;
                     TextBox_Current_I.Text = 0.ToString();
                     TextBox_Current_I.Select(TextBox_Current_I.Text.Length, 0);
                 }
@@ -999,14 +999,14 @@ namespace CalvoVel
 
         private void TextBox_Speed_P_TextChanged(object sender, TextChangedEventArgs e)
         {
-            float xb;
+            float value;
             try
             {
                 TextBox_Speed_P.Foreground = Brushes.Red;
-                xb = float.Parse(TextBox_Speed_P.Text);
-                if (xb < 0) //小于0，值赋0
+                value = float.Parse(TextBox_Speed_P.Text);
+                if (value < 0) //小于0，值赋0
                 {
-                    xb = 0;
+                    value = 0;
                     TextBox_Speed_P.Text = 0.ToString();
                     TextBox_Speed_P.Select(TextBox_Speed_P.Text.Length, 0);
                 }
@@ -1024,14 +1024,14 @@ namespace CalvoVel
 
         private void TextBox_Speed_I_TextChanged(object sender, TextChangedEventArgs e)
         {
-            float xb;
+            float value;
             try
             {
                 TextBox_Speed_I.Foreground = Brushes.Red;
-                xb = float.Parse(TextBox_Speed_I.Text);
-                if (xb < 0) //小于0，值赋0
+                value = float.Parse(TextBox_Speed_I.Text);
+                if (value < 0) //小于0，值赋0
                 {
-                    xb = 0;
+                    value = 0;
                     TextBox_Speed_I.Text = 0.ToString();
                     TextBox_Speed_I.Select(TextBox_Speed_I.Text.Length, 0);
                 }
@@ -1049,14 +1049,14 @@ namespace CalvoVel
 
         private void TextBox_Location_P_TextChanged(object sender, TextChangedEventArgs e)
         {
-            float xb;
+            float value;
             try
             {
                 TextBox_Location_P.Foreground = Brushes.Red;
-                xb = float.Parse(TextBox_Location_P.Text);
-                if (xb < 0) //小于0，值赋0
+                value = float.Parse(TextBox_Location_P.Text);
+                if (value < 0) //小于0，值赋0
                 {
-                    xb = 0;
+                    value = 0;
                     TextBox_Location_P.Text = 0.ToString();
                     TextBox_Location_P.Select(TextBox_Location_P.Text.Length, 0);
                 }
@@ -1075,14 +1075,14 @@ namespace CalvoVel
         private void TextBox_Location_I_TextChanged(object sender, TextChangedEventArgs e)
         {
 
-            float xb;
+            float value;
             try
             {
                 TextBox_Location_I.Foreground = Brushes.Red;
-                xb = float.Parse(TextBox_Location_I.Text);
-                if (xb < 0) //小于0，值赋0
+                value = float.Parse(TextBox_Location_I.Text);
+                if (value < 0) //小于0，值赋0
                 {
-                    xb = 0;
+                    value = 0;
                     TextBox_Location_I.Text = 0.ToString();
                     TextBox_Location_I.Select(TextBox_Location_I.Text.Length, 0);
                 }
@@ -1101,14 +1101,14 @@ namespace CalvoVel
         private void TextBox_Location_D_TextChanged(object sender, TextChangedEventArgs e)
         {
 
-            float xb;
+            float value;
             try
             {
                 TextBox_Location_D.Foreground = Brushes.Red;
-                xb = float.Parse(TextBox_Location_D.Text);
-                if (xb < 0) //小于0，值赋0
+                value = float.Parse(TextBox_Location_D.Text);
+                if (value < 0) //小于0，值赋0
                 {
-                    xb = 0;
+                    value = 0;
                     TextBox_Location_D.Text = 0.ToString();
                     TextBox_Location_D.Select(TextBox_Location_D.Text.Length, 0);
                 }

@@ -437,9 +437,9 @@ namespace CalvoVel
                     // file adds to its end.
                     try
                     {
-                        using (StreamWriter writer = new StreamWriter(sfd.FileName, true))         //创建写入文件实例
+                        using (StreamWriter sw = new StreamWriter(sfd.FileName, true))         //创建写入文件实例
                         {
-                            writer.WriteLine(TextBox_RxWindow.Text);
+                            sw.WriteLine(TextBox_RxWindow.Text);
                         }
                     }
                     catch

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Runtime.InteropServices;
+using System.IO;
 using System.IO.Ports;
 using System.Text;
 using System.Threading;
@@ -430,8 +431,8 @@ namespace CalvoVel
                 return;
             }
 
-            Microsoft.Win32.SaveFileDialog dlg = new Microsoft.Win32.SaveFileDialog();
-            dlg.Filter = "文本文档(.txt)|*.txt";
+            SaveFileDialog sfd = new SaveFileDialog();
+            sfd.Filter = "文本文档(.txt)|*.txt";
 
             if (TextBox_RxWindow.Text == string.Empty)
             {
@@ -440,15 +441,15 @@ namespace CalvoVel
                 return;
             }
 
-            if (dlg.ShowDialog() == true)
+            if (sfd.ShowDialog() == true)
             {
                 // The second argument true opens the file in append mode, so saving to an existing
                 // file adds to its end.
                 try
                 {
-                    using (System.IO.StreamWriter write_sw = new System.IO.StreamWriter(dlg.FileName, true))
+                    using (StreamWriter sw = new StreamWriter(sfd.FileName, true))
                     {
-                        write_sw.WriteLine(TextBox_RxWindow.Text);
+                        sw.WriteLine(TextBox_RxWindow.Text);
                     }
                 }
                 catch
