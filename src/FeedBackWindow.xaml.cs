@@ -66,23 +66,23 @@ namespace CalvoVel
                 // else is reported as bad data, and the fields are left unchanged.
                 if(buf_rx[0] == 0x55 && buf_rx[1] == 0x78 &&  buf_rx[6] == 0x00 && buf_rx[7] == 0x00 && buf_rx[8] == 0x00 && buf_rx[9] == 0x00)
                 {
-                    int currentEpr;
+                    int encoder_value;
                     // Bytes 2..3 are the encoder line count, high byte first. For example, 0x03
                     // 0xE8 gives 1000.
-                    currentEpr = (buf_rx[2] << 8) + buf_rx[3];
-                    TextBox_Encoder_Parameter.Text = Convert.ToString(currentEpr);
+                    encoder_value = (buf_rx[2] << 8) + buf_rx[3];
+                    TextBox_Encoder_Parameter.Text = Convert.ToString(encoder_value);
                     // The quadrupled count is shown next to the raw count. For example, 1000 lines
                     // gives 4000.
-                    TextBox_FourPLL_Parameter.Text = Convert.ToString(currentEpr * 4);
+                    TextBox_FourPLL_Parameter.Text = Convert.ToString(encoder_value * 4);
                     // Speed resolution is 15000 divided by the line count. For example, 1000 lines
                     // gives 15 RPM.
-                    TextBox_RPM_Resolution.Text = Convert.ToString(Convert.ToSingle(15000.0 / currentEpr));
+                    TextBox_RPM_Resolution.Text = Convert.ToString(Convert.ToSingle(15000.0 / encoder_value));
 
-                    int currentCr;
+                    int current_value;
                     // Bytes 4..5 are the current resolution, high byte first, as in the encoder
                     // field.
-                    currentCr = (buf_rx[4] << 8) + buf_rx[5];
-                    TextBox_Current_Resolution.Text = Convert.ToString(currentCr);
+                    current_value = (buf_rx[4] << 8) + buf_rx[5];
+                    TextBox_Current_Resolution.Text = Convert.ToString(current_value);
 
                     // Writing is allowed only after one good read. Black text marks the fields as
                     // matching the driver.
@@ -125,28 +125,28 @@ namespace CalvoVel
 
         private void TextBox_Encoder_Parameter_TextChanged(object sender, System.Windows.Controls.TextChangedEventArgs e)
         {
-            int current_value = 0;
+            int encoder_value = 0;
             try
             {
                 // Red marks a value edited since the last read.
                 TextBox_Encoder_Parameter.Foreground = Brushes.Red;
-                current_value = int.Parse(TextBox_Encoder_Parameter.Text);
+                encoder_value = int.Parse(TextBox_Encoder_Parameter.Text);
                 // The clamp to 0..60000 keeps the value within the two bytes it is sent in (max
                 // 65535). Setting Text raises this handler again with the clamped value.
-                if(current_value > 60000)
+                if(encoder_value > 60000)
                 {
-                    current_value = 60000;
-                    TextBox_Encoder_Parameter.Text = Convert.ToString(60000);
+                    encoder_value = 60000;
+                    TextBox_Encoder_Parameter.Text = "60000";
                 }
-                if (current_value < 0)
+                if (encoder_value < 0)
                 {
-                    current_value = 0;
-                    TextBox_Encoder_Parameter.Text = Convert.ToString(0);
+                    encoder_value = 0;
+                    TextBox_Encoder_Parameter.Text = "0";
                 }
 
-                TextBox_FourPLL_Parameter.Text = Convert.ToString(current_value * 4);
+                TextBox_FourPLL_Parameter.Text = Convert.ToString(encoder_value * 4);
                 // The derived boxes follow every edit, using the same formulas as a read reply.
-                TextBox_RPM_Resolution.Text = Convert.ToString(Convert.ToSingle(15000.0 / current_value));
+                TextBox_RPM_Resolution.Text = Convert.ToString(Convert.ToSingle(15000.0 / encoder_value));
             }
             catch
             {
@@ -195,10 +195,10 @@ namespace CalvoVel
                  // The encoder value goes out high byte first in bytes 2..3, matching the layout
                  // of a read reply.
                  set_encoder = int.Parse(TextBox_Encoder_Parameter.Text);
-                 buf_tx[2] = Convert.ToByte((set_encoder >> 8) & (255));
+                 buf_tx[2] = Convert.ToByte((set_encoder >> 8) & 0xFF);
                  // Masking with 255 keeps each part within 0..255, so Convert.ToByte does not
                  // throw.
-                 buf_tx[3] = Convert.ToByte((set_encoder >> 0) & (255));
+                 buf_tx[3] = Convert.ToByte((set_encoder >> 0) & 0xFF);
             }
             catch
             {
@@ -210,8 +210,8 @@ namespace CalvoVel
             {
                 set_current = int.Parse(TextBox_Current_Resolution.Text);
                 // The current resolution goes in bytes 4..5, high byte first.
-                buf_tx[4] = Convert.ToByte((set_current >> 8) & (255));
-                buf_tx[5] = Convert.ToByte((set_current >> 0) & (255));
+                buf_tx[4] = Convert.ToByte((set_current >> 8) & 0xFF);
+                buf_tx[5] = Convert.ToByte((set_current >> 0) & 0xFF);
             }
             catch
             {
@@ -239,12 +239,12 @@ namespace CalvoVel
                 if (current_value > 60000)
                 {
                     current_value = 60000;
-                    TextBox_Current_Resolution.Text = Convert.ToString(60000);
+                    TextBox_Current_Resolution.Text = "60000";
                 }
                 if (current_value < 0)
                 {
                     current_value = 0;
-                    TextBox_Current_Resolution.Text = Convert.ToString(0);
+                    TextBox_Current_Resolution.Text = "0";
                 }
             }
             catch

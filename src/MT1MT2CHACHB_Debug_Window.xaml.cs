@@ -174,8 +174,8 @@ namespace CalvoVel
             {
                 buf_tx[0] = 0x23;
                 buf_tx[1] = 0x02;
-                buf_tx[2] = Convert.ToByte((temp >> 8) & (0xff));
-                buf_tx[3] = Convert.ToByte((temp >> 0) & (0xff));
+                buf_tx[2] = Convert.ToByte((temp >> 8) & 0xff);
+                buf_tx[3] = Convert.ToByte((temp >> 0) & 0xff);
                 buf_tx[4] = 0x55;
                 buf_tx[5] = 0x55;
                 buf_tx[6] = 0x55;
@@ -216,8 +216,8 @@ namespace CalvoVel
                 {
                     buf_tx[0] = 0x23;
                     buf_tx[1] = 0x02;
-                    buf_tx[2] = Convert.ToByte((temp >> 8) & (0xff));
-                    buf_tx[3] = Convert.ToByte((temp >> 0) & (0xff));
+                    buf_tx[2] = Convert.ToByte((temp >> 8) & 0xff);
+                    buf_tx[3] = Convert.ToByte((temp >> 0) & 0xff);
                     buf_tx[4] = 0x55;
                     buf_tx[5] = 0x55;
                     buf_tx[6] = 0x55;
@@ -317,8 +317,8 @@ namespace CalvoVel
                 {
                     buf_tx[0] = 0x23;
                     buf_tx[1] = 0x02;
-                    buf_tx[2] = Convert.ToByte((temp >> 8) & (0xff));
-                    buf_tx[3] = Convert.ToByte((temp >> 0) & (0xff));
+                    buf_tx[2] = Convert.ToByte((temp >> 8) & 0xff);
+                    buf_tx[3] = Convert.ToByte((temp >> 0) & 0xff);
                     buf_tx[4] = 0x55;
                     buf_tx[5] = 0x55;
                     buf_tx[6] = 0x55;
