@@ -43,7 +43,7 @@ namespace CalvoVel
             Environment.Exit(Environment.ExitCode);
         }
 
-        public void comm_DataReceived(object sender, System.IO.Ports.SerialDataReceivedEventArgs e)
+        public void comm_DataReceived(object sender, SerialDataReceivedEventArgs e)
         {
             // DataReceived is raised on a thread-pool thread, so the work is queued to the
             // window's dispatcher, where controls may be touched.
@@ -571,7 +571,7 @@ namespace CalvoVel
         private void Button_Restart_Click(object sender, RoutedEventArgs e)
         {
             // Starts a fresh copy of the same executable that is running now.
-            System.Diagnostics.Process.Start(System.Reflection.Assembly.GetExecutingAssembly().Location);
+            System.Diagnostics.Process.Start(Assembly.GetExecutingAssembly().Location);
             this.Close();
         }
 

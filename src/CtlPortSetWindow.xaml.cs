@@ -1136,7 +1136,7 @@ namespace CalvoVel
         /// <summary>
         /// F12 shows all four settings groups at once, whatever function is selected.
         /// </summary>
-        private void CtlPortSetWindow_keyDown(object sender, System.Windows.Input.KeyEventArgs e)
+        private void CtlPortSetWindow_keyDown(object sender, KeyEventArgs e)
         {
             if (e.Key == Key.F12)
             {

@@ -38,7 +38,7 @@ namespace CalvoVel
 
         int stop_receive_flag = 0;
 
-        private System.IO.Ports.SerialPort com1;
+        private SerialPort com1;
         StringBuilder builder = new StringBuilder();
 
         private string this_driver_version;
@@ -110,7 +110,7 @@ namespace CalvoVel
 
                 builder.Clear();
                 // Decodes as ASCII. Bytes above 0x7F do not map to ASCII characters.
-                builder.Append(System.Text.Encoding.ASCII.GetString(ReadBuffer));
+                builder.Append(Encoding.ASCII.GetString(ReadBuffer));
 
                 TextBox_RxWindow.AppendText(builder.ToString()); //显示在屏幕上
                 TextBox_RxWindow.ScrollToEnd();  //滚动条跟随数据最下面(必须要先有文字(并且文字占满量超过一个屏幕)，滚动条才能跟往最下面)
@@ -329,7 +329,7 @@ namespace CalvoVel
 
             // Ends the whole process, not only this window, so nothing runs after the stop frame
             // is written.
-            System.Environment.Exit(System.Environment.ExitCode);
+            Environment.Exit(Environment.ExitCode);
         }
 
 
@@ -654,7 +654,7 @@ namespace CalvoVel
 
 
      #region KEY_DOWN
-        private void TextBox_Speed_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
+        private void TextBox_Speed_KeyDown(object sender, KeyEventArgs e)
         {
             int velocity_value;
 
@@ -675,7 +675,7 @@ namespace CalvoVel
             }
         }
 
-        private void TextBox_Current_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
+        private void TextBox_Current_KeyDown(object sender, KeyEventArgs e)
         {
             int velocity_value;
 

@@ -316,7 +316,7 @@ namespace CalvoVel
             com1.Write(buf_tx, 0, 10);     //发送
 
             //强制退出程序
-            System.Environment.Exit(System.Environment.ExitCode);
+            Environment.Exit(Environment.ExitCode);
         }
 
 

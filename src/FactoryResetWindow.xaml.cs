@@ -30,7 +30,7 @@ namespace CalvoVel
         // Function : comm_DataReceived
         // Comments : Form
         //----------------------------------------------------------------------------
-        public void comm_DataReceived(object sender, System.IO.Ports.SerialDataReceivedEventArgs e)
+        public void comm_DataReceived(object sender, SerialDataReceivedEventArgs e)
         {
             // Parsing is moved to the UI thread because the handler touches controls.
             this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new delegate1(process_comm_receive));
@@ -211,8 +211,8 @@ namespace CalvoVel
         private void Button_Write_Beep_Status_Click(object sender, RoutedEventArgs e)
         {
             //修改蜂鸣器状态
-            com1.DataReceived -= new System.IO.Ports.SerialDataReceivedEventHandler(this.comm_DataReceived);
-            com1.DataReceived += new System.IO.Ports.SerialDataReceivedEventHandler(this.comm_DataReceived);
+            com1.DataReceived -= new SerialDataReceivedEventHandler(this.comm_DataReceived);
+            com1.DataReceived += new SerialDataReceivedEventHandler(this.comm_DataReceived);
             // Only the checked option is encoded (0x01 for on, 0x02 for off). With neither option
             // checked, nothing is sent.
             if (RadioButton_Beep_ON.IsChecked == true)
@@ -241,8 +241,8 @@ namespace CalvoVel
 
         private void Button_Read_Beep_Status_Click(object sender, RoutedEventArgs e)
         {
-            com1.DataReceived -= new System.IO.Ports.SerialDataReceivedEventHandler(this.comm_DataReceived);
-            com1.DataReceived += new System.IO.Ports.SerialDataReceivedEventHandler(this.comm_DataReceived);
+            com1.DataReceived -= new SerialDataReceivedEventHandler(this.comm_DataReceived);
+            com1.DataReceived += new SerialDataReceivedEventHandler(this.comm_DataReceived);
             // Read request for the beep state: command 0x73 with a zero payload.
             buf_tx[0] = 0x55;
             buf_tx[1] = 0x73;
@@ -294,8 +294,8 @@ namespace CalvoVel
         private void Button_Read_PWM_Frequency_Click(object sender, RoutedEventArgs e)
         {
             // Read request for the PWM frequency: command 0x74 with a zero payload.
-            com1.DataReceived -= new System.IO.Ports.SerialDataReceivedEventHandler(this.comm_DataReceived);
-            com1.DataReceived += new System.IO.Ports.SerialDataReceivedEventHandler(this.comm_DataReceived);
+            com1.DataReceived -= new SerialDataReceivedEventHandler(this.comm_DataReceived);
+            com1.DataReceived += new SerialDataReceivedEventHandler(this.comm_DataReceived);
             buf_tx[0] = 0x55;
             buf_tx[1] = 0x74;
             buf_tx[2] = 0x00;
@@ -311,8 +311,8 @@ namespace CalvoVel
 
         private void Button_Write_PWM_Frequency_Click(object sender, RoutedEventArgs e)
         {
-            com1.DataReceived -= new System.IO.Ports.SerialDataReceivedEventHandler(this.comm_DataReceived);
-            com1.DataReceived += new System.IO.Ports.SerialDataReceivedEventHandler(this.comm_DataReceived);
+            com1.DataReceived -= new SerialDataReceivedEventHandler(this.comm_DataReceived);
+            com1.DataReceived += new SerialDataReceivedEventHandler(this.comm_DataReceived);
             // 0x01 means 14.4 kHz and 0x02 means 28.8 kHz. With no option checked, nothing is
             // sent.
             if (RadioButton_14400.IsChecked == true)
@@ -357,8 +357,8 @@ namespace CalvoVel
         private void Button_Read_Locking_State_Click(object sender, RoutedEventArgs e)
         {
             // Read request for the power-on lock setting: command 0x79 with a zero payload.
-            com1.DataReceived -= new System.IO.Ports.SerialDataReceivedEventHandler(this.comm_DataReceived);
-            com1.DataReceived += new System.IO.Ports.SerialDataReceivedEventHandler(this.comm_DataReceived);
+            com1.DataReceived -= new SerialDataReceivedEventHandler(this.comm_DataReceived);
+            com1.DataReceived += new SerialDataReceivedEventHandler(this.comm_DataReceived);
             buf_tx[0] = 0x55;
             buf_tx[1] = 0x79;
             buf_tx[2] = 0x00;
@@ -374,8 +374,8 @@ namespace CalvoVel
 
         private void Button_Write_Locking_State_Click(object sender, RoutedEventArgs e)
         {
-            com1.DataReceived -= new System.IO.Ports.SerialDataReceivedEventHandler(this.comm_DataReceived);
-            com1.DataReceived += new System.IO.Ports.SerialDataReceivedEventHandler(this.comm_DataReceived);
+            com1.DataReceived -= new SerialDataReceivedEventHandler(this.comm_DataReceived);
+            com1.DataReceived += new SerialDataReceivedEventHandler(this.comm_DataReceived);
             // 0x01 locks the motor at power-on and 0x02 releases it. With no option checked,
             // nothing is sent.
             if (RadioButton_Yes_Locking.IsChecked == true)

@@ -29,7 +29,7 @@ namespace CalvoVel
         // Function : comm_DataReceived
         // Comments : Form
         //----------------------------------------------------------------------------
-        public void comm_DataReceived(object sender, System.IO.Ports.SerialDataReceivedEventArgs e)
+        public void comm_DataReceived(object sender, SerialDataReceivedEventArgs e)
         {
             // The port raises DataReceived on a worker thread, so parsing is marshalled to the UI
             // thread, where the text boxes can be updated.
@@ -165,8 +165,8 @@ namespace CalvoVel
         private void Button_Read_Parameters_Click(object sender, RoutedEventArgs e)
         {
             // Replies are handled only after a read has attached the receive handler.
-            com1.DataReceived -= new System.IO.Ports.SerialDataReceivedEventHandler(this.comm_DataReceived);
-            com1.DataReceived += new System.IO.Ports.SerialDataReceivedEventHandler(this.comm_DataReceived);
+            com1.DataReceived -= new SerialDataReceivedEventHandler(this.comm_DataReceived);
+            com1.DataReceived += new SerialDataReceivedEventHandler(this.comm_DataReceived);
             // Read request: command 0x78 with an all-zero payload. The driver answers with a frame
             // of the same 10-byte layout.
             buf_tx[0] = 0x55;

@@ -42,7 +42,7 @@ namespace CalvoVel
             buf_tx[8] = 0xFF;
             buf_tx[9] = 0xFF;
             com1.Write(buf_tx, 0, 10);
-            System.Environment.Exit(System.Environment.ExitCode);
+            Environment.Exit(Environment.ExitCode);
         }
 
         /*****************************COM1的收发部分**************************************/
@@ -128,7 +128,7 @@ namespace CalvoVel
         }
         private void Button_Restart_Click(object sender, RoutedEventArgs e)
         {
-            System.Diagnostics.Process.Start(System.Reflection.Assembly.GetExecutingAssembly().Location);
+            Process.Start(Assembly.GetExecutingAssembly().Location);
             this.Close();
         }
         public const int WM_CLOSE = 0x10;

@@ -30,7 +30,7 @@ namespace CalvoVel
         private byte[] buf_tx = new byte[10];
         private byte[] buf_rx = new byte[100];
         private int rx_cnt = 0;
-        System.Text.StringBuilder builder = new System.Text.StringBuilder();
+        StringBuilder builder = new StringBuilder();
         public void comm_DataReceived(object sender, SerialDataReceivedEventArgs e)
         {
             this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new delegate1(process_comm_receive));
@@ -417,7 +417,7 @@ namespace CalvoVel
             buf_tx[8] = 0xFF;
             buf_tx[9] = 0xFF;
             com1.Write(buf_tx, 0, 10);
-            System.Environment.Exit(System.Environment.ExitCode);
+            Environment.Exit(Environment.ExitCode);
         }
     }
 }

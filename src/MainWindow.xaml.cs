@@ -192,7 +192,7 @@ namespace CalvoVel
         // 打开官方网站
         private void TextBlock_SyvoRio_Net_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            System.Diagnostics.Process.Start(@"http://www.motordrives.example/");
+            Process.Start(@"http://www.motordrives.example/");
         }
 
         private void TextBlock_SyvoRio_Net_MouseLeave(object sender, MouseEventArgs e)

@@ -1362,7 +1362,7 @@ namespace CalvoVel
         private void Button_Restart_Click(object sender, RoutedEventArgs e)
         {
             // The new instance is started before Close, whose Unloaded handler ends this process.
-            System.Diagnostics.Process.Start(System.Reflection.Assembly.GetExecutingAssembly().Location); //重启
+            Process.Start(Assembly.GetExecutingAssembly().Location); //重启
             Close();
         }
 

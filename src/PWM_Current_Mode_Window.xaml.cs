@@ -61,7 +61,7 @@ namespace CalvoVel
             
             // Exit ends the whole process, not just this window. The frame above must therefore be
             // written first.
-            System.Environment.Exit(System.Environment.ExitCode);             //结束进程，强制退出                         
+            Environment.Exit(Environment.ExitCode);             //结束进程，强制退出                         
         }
 
         //“绘制曲线”按键，循环添加图形显示KeyWord，并刷新           

@@ -46,7 +46,7 @@ namespace CalvoVel
         /// </summary>
         byte[] buf_tx = new byte[10];
         StringBuilder builder = new StringBuilder();
-        Microsoft.Research.DynamicDataDisplay.LineGraph datax = new Microsoft.Research.DynamicDataDisplay.LineGraph();
+        LineGraph datax = new LineGraph();
 
         public PWM_Velocity_Mode_Window(SerialPort comx, string driver_version)
         {
@@ -68,7 +68,7 @@ namespace CalvoVel
             // Drops any bytes left in the receive buffer before the handler is attached, so the
             // display starts empty of earlier traffic.
             com1.ReadExisting();
-            com1.DataReceived += new System.IO.Ports.SerialDataReceivedEventHandler(comm_DataReceived);
+            com1.DataReceived += new SerialDataReceivedEventHandler(comm_DataReceived);
         }
 
         #region   <---搬运自显示数据COM口-TextBox调试窗口--->
@@ -92,7 +92,7 @@ namespace CalvoVel
             {      
                 com1.Read(buf, 0, n);
                 builder.Clear();
-                builder.Append(System.Text.Encoding.ASCII.GetString(buf));
+                builder.Append(Encoding.ASCII.GetString(buf));
                 TextBox_RxWindow.AppendText(builder.ToString());
                 TextBox_RxWindow.ScrollToEnd();
                 rx_cnt += n;
@@ -114,14 +114,14 @@ namespace CalvoVel
             buf_tx[1] = 0x58;
 
             // Convert.ToByte cannot throw here because the mask keeps each value in 0..255.
-            buf_tx[2] = System.Convert.ToByte((pwm_value >> 8) & 0xFF);
-            buf_tx[3] = System.Convert.ToByte((pwm_value >> 0) & 0xFF);
+            buf_tx[2] = Convert.ToByte((pwm_value >> 8) & 0xFF);
+            buf_tx[3] = Convert.ToByte((pwm_value >> 0) & 0xFF);
 
             // Only the low 16 bits of speed are sent, so negatives go out as two's complement:
             // -300 becomes 0xFE 0xD4. The speed box clamps typed input to -32768..32767 so it
             // fits.
-            buf_tx[4] = System.Convert.ToByte((speed_value >> 8) & 0xFF);
-            buf_tx[5] = System.Convert.ToByte((speed_value >> 0) & 0xFF);
+            buf_tx[4] = Convert.ToByte((speed_value >> 8) & 0xFF);
+            buf_tx[5] = Convert.ToByte((speed_value >> 0) & 0xFF);
 
             buf_tx[6] = 0;
             buf_tx[7] = 0;

@@ -34,7 +34,7 @@ namespace CalvoVel
         }
 
         //数据接收事件委托
-        public void comm_DataReceived(object sender, System.IO.Ports.SerialDataReceivedEventArgs e)
+        public void comm_DataReceived(object sender, SerialDataReceivedEventArgs e)
         {
             // Serial data arrives on a worker thread, so parsing is marshalled onto the UI thread
             // before any control is touched.
@@ -132,7 +132,7 @@ namespace CalvoVel
             buf_tx[8] = 0xFF;
             buf_tx[9] = 0xFF;
             com1.Write(buf_tx, 0, 10);
-            System.Environment.Exit(System.Environment.ExitCode);
+            Environment.Exit(Environment.ExitCode);
         }
 
         //输入设定电流极限强制数据为数值型数据
@@ -150,7 +150,7 @@ namespace CalvoVel
                 try
                 {
                     // Red marks a value edited locally but not yet confirmed by a read.
-                    TextBox_Set_Current.Foreground = System.Windows.Media.Brushes.Red;
+                    TextBox_Set_Current.Foreground = Brushes.Red;
                     value = Int32.Parse(TextBox_Set_Current.Text);
                     // Assigning Text inside this handler raises TextChanged again. The clamped
                     // text ("32767" or "0") is then in range, so that second pass changes nothing
@@ -193,7 +193,7 @@ namespace CalvoVel
             {
                 try
                 {
-                    TextBox_Set_Time.Foreground = System.Windows.Media.Brushes.Red;
+                    TextBox_Set_Time.Foreground = Brushes.Red;
                     value = Int32.Parse(TextBox_Set_Time.Text);
                     // The limit is 65535 here, the largest value that fits the two bytes it is
                     // sent in; the current limit above stops at 32767.
@@ -232,7 +232,7 @@ namespace CalvoVel
             {
                 try
                 {
-                    TextBox_Rec_Time.Foreground = System.Windows.Media.Brushes.Red;
+                    TextBox_Rec_Time.Foreground = Brushes.Red;
                     value = Int32.Parse(TextBox_Rec_Time.Text);
                     // Same 0..65535 clamp and re-entry behaviour as the stall time box.
                     if (value >= 65535)   //判断上下限幅
@@ -338,17 +338,17 @@ namespace CalvoVel
 
         private void RadioButton_Close_Function_Checked(object sender, RoutedEventArgs e)
         {
-            this.RadioButton_Open_Function.Foreground = System.Windows.Media.Brushes.Black;
+            this.RadioButton_Open_Function.Foreground = Brushes.Black;
             // Yellow with an asterisk marks the currently selected state.
-            this.RadioButton_Close_Function.Foreground = System.Windows.Media.Brushes.Yellow;
+            this.RadioButton_Close_Function.Foreground = Brushes.Yellow;
             this.RadioButton_Open_Function.Content = "开启堵转保护功能";
             this.RadioButton_Close_Function.Content = "关闭堵转保护功能 *";
         }
 
         private void RadioButton_Open_Function_Checked(object sender, RoutedEventArgs e)
         {
-            this.RadioButton_Open_Function.Foreground = System.Windows.Media.Brushes.Yellow;
-            this.RadioButton_Close_Function.Foreground = System.Windows.Media.Brushes.Black;
+            this.RadioButton_Open_Function.Foreground = Brushes.Yellow;
+            this.RadioButton_Close_Function.Foreground = Brushes.Black;
             this.RadioButton_Open_Function.Content = "开启堵转保护功能 *";
             this.RadioButton_Close_Function.Content = "关闭堵转保护功能";
         }

@@ -41,7 +41,7 @@ namespace CalvoVel
         }
 
         //数据接收事件委托
-        public void comm_DataReceived(object sender, System.IO.Ports.SerialDataReceivedEventArgs e)
+        public void comm_DataReceived(object sender, SerialDataReceivedEventArgs e)
         {
             this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new delegate1(process_comm_receive));
         }
@@ -101,7 +101,7 @@ namespace CalvoVel
             buf_tx[8] = 0xFF;
             buf_tx[9] = 0xFF;
             com1.Write(buf_tx, 0, 10);
-            System.Environment.Exit(System.Environment.ExitCode);
+            Environment.Exit(Environment.ExitCode);
         }
 
         private void Button_Read_Firmware_Version_Click(object sender, RoutedEventArgs e)
@@ -125,7 +125,7 @@ namespace CalvoVel
 
         private void Button_Restart_Click(object sender, RoutedEventArgs e)
         {
-            Process.Start(System.Reflection.Assembly.GetExecutingAssembly().Location);
+            Process.Start(Assembly.GetExecutingAssembly().Location);
             this.Close();
         }
 
